@@ -1,0 +1,264 @@
+using System;
+using DaiLi.Config;
+using Framework.Controls;
+using Xamarin.Forms;
+
+namespace DaiLi.Control
+{
+    public class DefaultNavigatioinBar : ContentView
+    {
+        RelativeLayout relative = new RelativeLayout();
+        double iosTop = 0;
+        CustomButton LeftBtn;
+        CustomButton RightBtn;
+        Image LeftImg;
+        Image RightImg;
+
+        double padding = 10;
+        double BWidth = 40;
+        double YY = 2;
+
+        public Label TitleLab;
+        public EventHandler RightButtonClick;
+        public EventHandler LeftButtonClick;
+
+        public DefaultNavigatioinBar(double btnWidth = 40)
+        {
+
+
+			switch (Device.RuntimePlatform)
+			{
+				case "iOS":
+					iosTop = 20;
+                    if (DefaultConfig.IsIphoneXDevice)
+                    {
+                        iosTop = 20 + 10;
+                    }
+					break;
+
+				case "Android":
+					iosTop = 0;
+					break;
+			} 
+
+            this.HeightRequest = 44 + iosTop;
+            this.WidthRequest = DefaultConfig.ScreenWidth;
+            this.Content = relative;
+
+            BWidth = btnWidth;
+            YY = (44 - BWidth) / 2;
+
+            InitViews();
+        }
+
+        void InitViews()
+        {
+
+            if (Device.RuntimePlatform == "iOS")
+            {
+                LeftBtn = new CustomButton()
+                {
+                    WidthRequest = BWidth,
+                    HeightRequest = BWidth,
+                    BackgroundColor = Color.Transparent,
+                };
+                relative.Children.Add(LeftBtn, Constraint.Constant(padding), Constraint.Constant(YY + iosTop), null, null);
+
+                RightBtn = new CustomButton()
+                {
+                    WidthRequest = BWidth,
+                    HeightRequest = BWidth,
+                    BackgroundColor = Color.Transparent,
+                };
+                relative.Children.Add(RightBtn, Constraint.Constant(this.WidthRequest - padding - BWidth), Constraint.Constant(YY + iosTop), null, null);
+            }
+            else if (Device.RuntimePlatform == "Android")
+            {
+                LeftImg = new Image()
+                {
+                    WidthRequest = BWidth,
+                    HeightRequest = BWidth,
+                    BackgroundColor = Color.Transparent,
+                    Aspect = Aspect.AspectFit,
+                    Scale = 0.5
+                };
+                relative.Children.Add(LeftImg, Constraint.Constant(padding), Constraint.Constant(YY + iosTop), null, null);
+
+                RightImg = new Image()
+                {
+                    WidthRequest = BWidth,
+                    HeightRequest = BWidth,
+                    BackgroundColor = Color.Transparent,
+                    Aspect = Aspect.AspectFit,
+                    Scale = 0.5
+                };
+                relative.Children.Add(RightImg, Constraint.Constant(this.WidthRequest - padding - BWidth), Constraint.Constant(YY + iosTop), null, null);
+            }
+
+            TitleLab = new Label()
+            {
+                WidthRequest = this.WidthRequest - 4 * padding - 2 * BWidth,
+                HeightRequest = BWidth,
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center,
+            };
+            relative.Children.Add(TitleLab, Constraint.Constant(2 * padding + BWidth), Constraint.Constant(YY + iosTop), null, null);
+        }
+
+        public void SetTitle(string text)
+        {
+            TitleLab.Text = text;
+        }
+
+        public void SetLeftBtn(string imgSource)
+        {
+            if (Device.RuntimePlatform == "iOS")
+            {
+                LeftBtn.Image = imgSource;
+                LeftBtn.Command = new Command((obj) =>
+                {
+                    LeftButtonClick?.Invoke(obj, new EventArgs());
+                });
+            }
+            else if (Device.RuntimePlatform == "Android")
+            {
+                LeftImg.Source = imgSource;
+                TapGestureRecognizer tap = new TapGestureRecognizer();
+                LeftImg.GestureRecognizers.Add(tap);
+                tap.Tapped += (sender, e) =>
+                    {
+                        LeftButtonClick?.Invoke(LeftImg, new EventArgs());
+                        
+                    };
+            }
+        }
+
+        public void SetRightBtn(string imgSource)
+        {
+            if (leftLab != null) return;
+            if(Device.RuntimePlatform == "iOS")
+            {
+                RightBtn.Image = imgSource;
+                RightBtn.Command = new Command((obj) =>
+                {
+                    RightButtonClick?.Invoke(obj, new EventArgs());
+                });
+            }
+            else if(Device.RuntimePlatform == "Android")
+            {
+                RightImg.Source = imgSource;
+                TapGestureRecognizer tap = new TapGestureRecognizer();
+                RightImg.GestureRecognizers.Add(tap);
+                tap.Tapped += (sender, e) =>
+                {
+                    RightButtonClick?.Invoke(RightImg, new EventArgs());
+                };
+            }
+        }
+
+
+        string leftTitle = "";
+        Label leftLab;
+        public DefaultNavigatioinBar(string leftTitle, double btnWidth = 40)
+        {
+            this.leftTitle = leftTitle;
+            switch (Device.RuntimePlatform)
+            {
+				case "iOS":
+					iosTop = 20;
+                    if (DefaultConfig.IsIphoneXDevice)
+                    {
+                        iosTop = 20 + 10;
+                    }
+					break;
+
+				case "Android":
+					iosTop = 0;
+					break;
+            }
+
+            this.HeightRequest = 44 + iosTop;
+            this.WidthRequest = DefaultConfig.ScreenWidth;
+            this.Content = relative;
+
+            BWidth = btnWidth;
+            YY = (44 - BWidth) / 2;
+
+            InitViewsTwo();
+        }
+
+        void InitViewsTwo()
+        {
+
+            if (Device.RuntimePlatform == "iOS")
+            {
+                LeftBtn = new CustomButton()
+                {
+                    WidthRequest = BWidth,
+                    HeightRequest = BWidth,
+                    BackgroundColor = Color.Transparent,
+                };
+                relative.Children.Add(LeftBtn, Constraint.Constant(padding), Constraint.Constant(YY + iosTop), null, null);
+
+            }
+            else if (Device.RuntimePlatform == "Android")
+            {
+                LeftImg = new Image()
+                {
+                    WidthRequest = BWidth,
+                    HeightRequest = BWidth,
+                    BackgroundColor = Color.Transparent,
+                    Aspect = Aspect.AspectFit,
+                    Scale = 0.5
+                };
+                relative.Children.Add(LeftImg, Constraint.Constant(padding), Constraint.Constant(YY + iosTop), null, null);
+            }
+
+            TitleLab = new Label()
+            {
+                WidthRequest = this.WidthRequest - 4 * padding - 2 * BWidth,
+                HeightRequest = BWidth,
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center,
+            };
+            relative.Children.Add(TitleLab, Constraint.Constant(2 * padding + BWidth), Constraint.Constant(YY + iosTop), null, null);
+
+            StackLayout RightLayout = new StackLayout()
+            {
+                Orientation = StackOrientation.Horizontal,
+                Spacing = 0,
+                HorizontalOptions = LayoutOptions.EndAndExpand,
+                VerticalOptions = LayoutOptions.Center,
+                HeightRequest = BWidth,
+                WidthRequest = 120,
+            };
+            relative.Children.Add(RightLayout, Constraint.Constant(DefaultConfig.ScreenWidth - padding * 2 - RightLayout.WidthRequest), Constraint.Constant(YY + iosTop), null, null);
+
+            Label spaceLab1 = new Label()
+            {
+                HorizontalOptions = LayoutOptions.StartAndExpand,
+            };
+            RightLayout.Children.Add(spaceLab1);
+
+            leftLab = new Label()
+            {
+                Text = leftTitle,
+                HeightRequest = BWidth,
+                FontSize = 14,
+                TextColor = Color.White,
+                HorizontalTextAlignment = TextAlignment.End,
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalOptions = LayoutOptions.End,
+            };
+            RightLayout.Children.Add(leftLab);
+
+            TapGestureRecognizer tap = new TapGestureRecognizer();
+            leftLab.GestureRecognizers.Add(tap);
+            tap.Tapped += (sender, e) =>
+            {
+                RightButtonClick?.Invoke(this, new EventArgs());
+            };
+        }
+
+    }
+}

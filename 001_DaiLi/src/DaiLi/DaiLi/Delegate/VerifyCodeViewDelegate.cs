@@ -1,0 +1,13 @@
+using System;
+
+using Xamarin.Forms;
+
+namespace DaiLi.Delegate
+{
+	public class VerifyCodeViewDelegate
+	{
+		public VerifyCodeViewDelegate()
+		{
+		}
+	}
+}

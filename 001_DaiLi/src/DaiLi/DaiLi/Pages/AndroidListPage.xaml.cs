@@ -1,0 +1,19 @@
+using DaiLi.Config;
+using DaiLi.Control;
+using DaiLi.Mapper;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DaiLi.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AndroidListPage : ContentPage
+    {
+      
+        public AndroidListPage()
+        {
+            InitializeComponent();
+        }
+       
+    }
+}

@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+
+using Xamarin.Forms;
+using DaiLi.Model;
+using DaiLi.Config;
+using DaiLi.Extensions;
+using DaiLi.Utils;
+
+using Framework.Extensions;
+using Framework;
+using Framework.Controls;
+using Framework.Utils;
+
+namespace DaiLi.Views
+{
+	public partial class ListMiddleView : ContentView
+	{
+		Color selectColor = Color.FromHex("#ad9266");
+		Color unSelectColor = Color.Black;
+
+		DaiLi.Enum.ChartsType type = Enum.ChartsType.Team;
+		DaiLi.Enum.TimeSpanType timeType = Enum.TimeSpanType.Total;
+
+		Label tmpLab = null;
+
+		public ListMiddleView (double width,double height,string imageSource,DaiLi.Enum.ChartsType type)
+		{
+			this.type = type;
+
+			InitializeComponent ();
+			rootGrid.WidthRequest = width;
+			rootGrid.HeightRequest = height;
+			img.Source = imageSource;
+
+			Initviews ();
+			InitMethod ();
+		}
+
+		void Initviews(){
+
+			GetData ();
+		}
+
+		void InitMethod(){
+
+			tmpLab = all_list;
+
+			TapGestureRecognizer tap = new TapGestureRecognizer ();
+			all_list.GestureRecognizers.Add (tap);
+			month_list.GestureRecognizers.Add (tap);
+			week_list.GestureRecognizers.Add (tap);
+			day_list.GestureRecognizers.Add (tap);
+
+			tap.Tapped += (sender, e) => {
+
+				var lab = sender as Label;
+				if(tmpLab != lab){
+					tmpLab.TextColor = unSelectColor;
+					lab.TextColor = selectColor;
+					tmpLab = lab;
+					switch(lab.Text){
+					case "总榜":
+						timeType = Enum.TimeSpanType.Total;
+						break;
+					case "月榜":
+						timeType = Enum.TimeSpanType.Total;
+						break;
+					case "周榜":
+						timeType = Enum.TimeSpanType.Total;
+						break;
+					case "日榜":
+						timeType = Enum.TimeSpanType.Total;
+						break;
+					}
+					GetData();
+				}
+			};
+		}
+
+		void GetData()
+		{
+			var model = new ModelBase<ChartsModel>();
+			var tmpModel = new ChartsModel () {
+				ChartsType = type,
+				TimeSpanType = timeType,
+			};
+			model.Data = tmpModel;
+
+			model.Sign = SignHelper.MakeSign<ChartsModel>(model);
+
+			HttpRequest.AsyncPost<ModelBase<ChartsModel>,APIResultModel<List<ChartsResultModel>>> (APIPath.UserInfoCharts, model, 
+				(result) => {
+					if(result.Code == 0){
+						System.Diagnostics.Debug.WriteLine(result.Data);
+						Device.BeginInvokeOnMainThread(() => {
+							foreach(var tmp in result.Data){
+								switch(tmp.OrderNo){
+								case 1:
+									name_one.Text = tmp.UserName;
+									phone_one.Text = Regex.Replace(tmp.Mobile, @"(\d{3})\d{4}(\d{4})", "$1****$2");
+									break;
+								case 2: 
+									name_two.Text = tmp.UserName;
+									phone_two.Text = Regex.Replace(tmp.Mobile, @"(\d{3})\d{4}(\d{4})", "$1****$2");
+									break;
+								case 3:
+									name_three.Text = tmp.UserName;
+									phone_three.Text = Regex.Replace(tmp.Mobile, @"(\d{3})\d{4}(\d{4})", "$1****$2");
+									break;
+								case 4:
+									name_four.Text = tmp.UserName;
+									phone_four.Text = Regex.Replace(tmp.Mobile, @"(\d{3})\d{4}(\d{4})", "$1****$2");
+									break;
+								case 5:
+									name_five.Text = tmp.UserName;
+									phone_five.Text = Regex.Replace(tmp.Mobile, @"(\d{3})\d{4}(\d{4})", "$1****$2");
+									break;
+								}
+								if(tmp.IsSelf){
+									my_list.Text = "我的名次:" + tmp.OrderNo;
+									if(tmp.OrderNo == 0)
+										my_list.Text = "我的名次: 暂无数据";
+								}
+							}
+						});
+					}
+				},
+				(obj) => {},
+				(obj) => {}
+			);
+		}
+	}
+}

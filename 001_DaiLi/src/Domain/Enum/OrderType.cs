@@ -1,0 +1,11 @@
+using System;
+
+namespace DaiLi.Enum
+{
+    public enum OrderType
+    {
+        Normal = 0,
+        VipPackage = 10,
+        AreaPackage = 20
+    }
+}

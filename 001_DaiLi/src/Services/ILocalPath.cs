@@ -1,0 +1,8 @@
+namespace DaiLi.Services
+{
+    public interface ILocalPath
+    {
+        string LocalStorePath(string url);
+        bool IsExist(string path);
+    }
+}

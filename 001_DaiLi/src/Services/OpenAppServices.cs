@@ -1,0 +1,7 @@
+namespace DaiLi.Services
+{
+    public interface IOpenAppServices
+    {
+        void Open(string url);
+    }
+}

@@ -1,0 +1,11 @@
+namespace DaiLi.Views
+{
+    public enum BankInputType
+    {
+        Default,
+        ChooseBank,
+        Are ,
+      
+
+    }
+}

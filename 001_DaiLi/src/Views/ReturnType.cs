@@ -1,0 +1,11 @@
+namespace DaiLi.Views
+{
+    public enum ReturnType
+    {
+        Go,
+        Next,
+        Done,
+        Send,
+        Search
+    }
+}
