@@ -1,4 +1,3 @@
-using Framework;
 using Xamarin.Forms;
 using DaiLi.Config;
 using System;

@@ -3,6 +3,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DaiLi.Control;
 using DaiLi.Utils;
+using DaiLi.Config;
 using System.Net;
 using DaiLi.Views;
 using Rg.Plugins.Popup.Extensions;

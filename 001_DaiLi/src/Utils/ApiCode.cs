@@ -2,7 +2,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using DaiLi.Config;
 using Newtonsoft.Json;
-using Framework;
 using Xamarin.Forms;
 
 namespace DaiLi.Utils

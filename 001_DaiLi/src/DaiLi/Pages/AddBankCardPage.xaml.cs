@@ -108,7 +108,7 @@ namespace DaiLi.Pages
             contentGrid.Children.Add(BankName, 0, 3);
 
             //开户行
-            BankOfDeposit = new AddBankInputView("开户行:", "请输入开户行");
+            BankOfDeposit = new AddBankInputView("开户行:", "请输入开户行", BankInputType.Default);
             contentGrid.Children.Add(BankOfDeposit, 0, 4);
 
             //选择地区

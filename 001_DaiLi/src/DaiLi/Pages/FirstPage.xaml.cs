@@ -1,4 +1,3 @@
-using Framework;
 using Framework.Controls;
 using Framework.Services;
 using Newtonsoft.Json;

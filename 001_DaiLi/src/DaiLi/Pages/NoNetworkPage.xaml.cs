@@ -4,7 +4,6 @@ using DaiLi.Control;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using DaiLi.Data;
 using DaiLi.Utils;
 using DaiLi.Model;
 

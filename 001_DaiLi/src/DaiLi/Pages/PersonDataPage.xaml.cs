@@ -140,7 +140,7 @@ namespace DaiLi.Pages
 			{
 				UpLoadImageResultModel result = null;
 				var task = Task.Run(() => {
-				    result = new HttpRequest().Post<object, UpLoadImageResultModel>("http://image.shop.example/UploadImage/Index.aspx", entity);
+				    result = new HttpRequest().Post<object, UpLoadImageResultModel>(APIPath.Root + "UploadImage/Index.aspx", entity);
 				});
 
                 await task;

@@ -1,5 +1,4 @@
 using System;
-using Framework;
 using Framework.Controls;
 using Framework.Services;
 using Xamarin.Forms;

@@ -1,18 +1,12 @@
 using System;
 using DaiLi.Config;
 using Xamarin.Forms;
-using DaiLi.Core;
 using Framework.Controls;
-using DaiLi.Resx;
-using DaiLi.Common.Views;
-using DaiLi.Common;
-using DaiLi.Common.Utils;
 
 using Plugin.DownloadManager;
 using Plugin.DownloadManager.Abstractions;
 using DaiLi.Views;
 using DaiLi.Views.Withdrawal;
-using DaiLi.Views.PickerViews;
 
 namespace DaiLi.Pages.PopUpPage
 {

@@ -1,4 +1,3 @@
-using DaiLi.AppCoreExt;
 using DaiLi.Control;
 using DaiLi.Extensions;
 using DaiLi.Model;

@@ -1,4 +1,3 @@
-using DaiLi.Common;
 using DaiLi.Model;
 using Framework.Controls;
 using Framework.Utils;

@@ -1,6 +1,5 @@
 using DaiLi.Config;
 using DaiLi.Control;
-using DaiLi.Mapper;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

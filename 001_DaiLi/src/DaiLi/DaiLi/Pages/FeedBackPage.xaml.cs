@@ -4,7 +4,6 @@ using System.Diagnostics;
 using DaiLi.Config;
 using DaiLi.Control;
 using DaiLi.Extensions;
-using DaiLi.Mapper;
 using DaiLi.Model;
 using DaiLi.Pages.PopUpPage;
 using DaiLi.Utils;

@@ -12,7 +12,6 @@ using System.Diagnostics;
 using DaiLi.Pages.Withdrawal;
 using DaiLi.Pages.Search;
 using DaiLi.Config;
-using DaiLi.CellView;
 using DaiLi.Extensions;
 using DaiLi.Utils;
 

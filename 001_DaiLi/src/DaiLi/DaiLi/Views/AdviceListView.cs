@@ -5,7 +5,6 @@ using DaiLi.Model;
 using DaiLi.Config;
 
 using Framework.Extensions;
-using Framework;
 using Framework.Controls;
 using Framework.Utils;
 

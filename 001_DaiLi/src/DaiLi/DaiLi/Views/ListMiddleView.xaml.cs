@@ -9,7 +9,6 @@ using DaiLi.Extensions;
 using DaiLi.Utils;
 
 using Framework.Extensions;
-using Framework;
 using Framework.Controls;
 using Framework.Utils;
 

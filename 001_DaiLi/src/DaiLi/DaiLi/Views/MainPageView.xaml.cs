@@ -9,7 +9,6 @@ using DaiLi.Model;
 using DaiLi.Utils;
 using Framework.Controls;
 using Framework.Services;
-using Framework.UIE;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

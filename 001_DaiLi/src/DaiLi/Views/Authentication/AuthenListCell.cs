@@ -1,6 +1,5 @@
 using System;
 using DaiLi.Config;
-using DaiLi.Helpers;
 using Xamarin.Forms;
 
 namespace DaiLi.Views.Authentication

@@ -1,4 +1,3 @@
-using DaiLi.Core;
 using System;
 
 namespace DaiLi.Enum

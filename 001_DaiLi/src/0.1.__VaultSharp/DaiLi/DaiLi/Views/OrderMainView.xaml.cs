@@ -6,7 +6,6 @@ using DaiLi.Control;
 using DaiLi.Extensions;
 using DaiLi.Model;
 using DaiLi.Utils;
-using Framework.DataStore;
 using Xamarin.Forms;
 
 namespace DaiLi.Views

@@ -325,7 +325,7 @@ namespace DaiLi.Pages.Authentication
                                                                   return new
                                                                   HttpRequest().Post
                                                                                <object, UpLoadImageResultModel>
-                                                                               ("https://image.upload-host.example/UploadImage/Index.aspx", entity);
+                                                                               (APIPath.Root + "UploadImage/Index.aspx", entity);
                                                               });
                 if (result.IsSuccess)
                 {
@@ -374,7 +374,7 @@ namespace DaiLi.Pages.Authentication
             try
             {
                 DependencyService.Get<Framework.Services.IProgressHUD>().show("", -1);
-                var result = new HttpRequest().Post<object, UpLoadImageResultModel>("https://image.upload-host.example/UploadImage/Index.aspx", entity);
+                var result = new HttpRequest().Post<object, UpLoadImageResultModel>(APIPath.Root + "UploadImage/Index.aspx", entity);
                 if (result.IsSuccess)
                 {
                     DependencyService.Get<Framework.Services.IProgressHUD>().dismiss();

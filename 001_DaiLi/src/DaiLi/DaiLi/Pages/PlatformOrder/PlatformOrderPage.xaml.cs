@@ -13,7 +13,6 @@ using DaiLi.Extensions;
 using DaiLi.Model;
 using DaiLi.Utils;
 using DaiLi.Views.OrderDetailView;
-using Framework.Dialog.Press;
 
 namespace DaiLi.Pages.PlatformOrder
 {

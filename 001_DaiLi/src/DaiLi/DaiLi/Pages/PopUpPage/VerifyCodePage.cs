@@ -8,7 +8,6 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Extensions;
-using DaiLi.Dependency;
 
 namespace DaiLi.Pages.PopUpPage
 {

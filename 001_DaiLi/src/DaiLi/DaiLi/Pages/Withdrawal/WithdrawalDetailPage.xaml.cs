@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using DaiLi.Control;
 using DaiLi.Enum;
+using DaiLi.Extensions;
 using DaiLi.Model;
 using DaiLi.Utils;
 using DaiLi.Views.Withdrawal;

@@ -1,0 +1,30 @@
+using System;
+
+namespace DaiLi.Utils
+{
+    /// <summary>
+    /// 接口返回数据，Code == 0 为成功
+    /// </summary>
+    public class APIResult<T>
+    {
+        public int Code { get; set; }
+        public string Message { get; set; }
+        public T Data { get; set; }
+    }
+
+    /// <summary>
+    /// 请求异常(网络不通、返回无法解析)
+    /// </summary>
+    public class APIException
+    {
+        public string Message { get; set; }
+    }
+
+    /// <summary>
+    /// 服务器返回错误
+    /// </summary>
+    public class APIError
+    {
+        public string Message { get; set; }
+    }
+}
