@@ -73,7 +73,16 @@ namespace Xamarin.Forms.Xaml
         void RunDeferred()
         {
             foreach (Action action in deferred.ToList())
-                action();
+            {
+                try
+                {
+                    action();
+                }
+                catch (ReferenceNotYetDefinedException e)
+                {
+                    throw new XamlParseException("x:Reference: no element named \"" + e.Name + "\" in this name scope");
+                }
+            }
             deferred.Clear();
         }
 
@@ -718,7 +727,7 @@ namespace Xamarin.Forms.Xaml
         {
             object found = nameScope.FindByName(name?.Trim() ?? "");
             if (found == null)
-                throw new ReferenceNotYetDefinedException();
+                throw new ReferenceNotYetDefinedException(name);
             return found;
         }
 
@@ -865,6 +874,8 @@ namespace Xamarin.Forms.Xaml
 
         sealed class ReferenceNotYetDefinedException : Exception
         {
+            public readonly string Name;
+            public ReferenceNotYetDefinedException(string name) { Name = name; }
         }
     }
 }
