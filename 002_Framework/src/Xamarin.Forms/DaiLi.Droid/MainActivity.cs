@@ -5,7 +5,6 @@ using Android.App;
 using Android.Annotation;
 using Android.Content.PM;
 using Android.Views;
-using System.Diagnostics;
 using Framework.Droid;
 using Com.Readystatesoftware.Systembartint;
 using DaiLi;
@@ -14,10 +13,8 @@ using Android.Provider;
 using Java.IO;
 using Android.Net;
 using Android.Content;
-using Android.Support.V4.Content;
 using Xamarin.Forms.Platform.Android;
 using DaiLi.Config;
-using Framework.BaseViewController;
 
 namespace DaiLi.Droid
 {
