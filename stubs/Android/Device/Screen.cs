@@ -30,7 +30,7 @@ namespace PhoneDevice
 
     public partial class Phone
     {
-        // Rows a list shows at once: they appear (ItemAppearing) when the list shows; "end" brings the rest.
+        // Rows a list shows at once (as many as its height holds, if set): they appear (ItemAppearing) when the list shows; "end" brings the rest.
         const int RowsShown = 10;
         const double ScreenWidth = 360;
 
@@ -210,9 +210,10 @@ namespace PhoneDevice
             depth++;
             if (list.Header is XView header) Walk(header, null);
             var seen = appeared.GetOrCreateValue(list);
+            var shown = list.RowHeight > 0 && list.HeightRequest > 0 ? (int)Math.Ceiling(list.HeightRequest / list.RowHeight) : RowsShown;
             for (var i = 0; i < cells.Count; i++)
             {
-                if (i < RowsShown && seen.Add(cells[i].Item)) { list.SendItemAppearing(cells[i].Item); fired = true; }
+                if (i < shown && seen.Add(cells[i].Item)) { list.SendItemAppearing(cells[i].Item); fired = true; }
                 Row(cells[i].Cell, "row", list).Index = i;
             }
             if (list.Footer is XView footer) Walk(footer, null);
