@@ -39,7 +39,7 @@ namespace DaiLi.Pages
 		Color selectColor = Color.FromHex("#ad9266");
 		Color unSelected = Color.Silver;
 
-        UserLevel levelCurrent;
+        UserLevel levelCurrent = UserLevel.All;
 
 		int PageIndex = 0;
 
@@ -198,7 +198,7 @@ namespace DaiLi.Pages
 
 		void ListView_Refreshing(object sender, System.EventArgs e)
 		{
-			SearchData("", "", 0, UserInfoQueryType.Total, levelCurrent);
+			SearchData("", model.UserId, 0, UserInfoQueryType.Total, levelCurrent);
 			listView.EndRefresh();
 		}
 
@@ -222,7 +222,7 @@ namespace DaiLi.Pages
 
 		void TapChoose(int index)
 		{
-            SearchData("", "", index, UserInfoQueryType.Total, levelCurrent);
+            SearchData("", model.UserId, index, UserInfoQueryType.Total, levelCurrent);
 		}
 
 		void SearchData(string key, string userId, int index, UserInfoQueryType type, UserLevel level)

@@ -307,6 +307,7 @@ namespace DaiLi.Views
             #endregion
 
             //提现历史记录
+            pageIndex = 0;
             GetListData();
         }
 

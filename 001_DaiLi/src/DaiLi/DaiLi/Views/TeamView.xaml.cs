@@ -30,7 +30,7 @@ namespace DaiLi.Views
         List<TapImageModel> list = new List<TapImageModel>();
         private string title;
         private Label labCount;
-        private UserLevel levelCurrent;
+        private UserLevel levelCurrent = UserLevel.All;
 
       
 
@@ -86,6 +86,7 @@ namespace DaiLi.Views
             listView.ItemsSource = listUsersInfo;
             listView.Refreshing += ListView_Refreshing;
             listView.ItemAppearing += ListView_ItemAppearing;
+            listView.ItemTapped += (sender, e) => SelectItem?.Invoke(sender, e);
             relative_list.Children.Add(listView
                 , Constraint.Constant(0), Constraint.Constant(0)
                 , null, null
@@ -235,6 +236,7 @@ namespace DaiLi.Views
 
         void TapChoose(int index = 0)
         {
+            PageIndex = index;
             System.Diagnostics.Debug.WriteLine("");
             UserInfoQueryType type = UserInfoQueryType.Total;
             switch (FirstTmpLab.Text)
