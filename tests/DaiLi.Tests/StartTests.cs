@@ -15,5 +15,18 @@ namespace DaiLi.Tests
             run.Launch();
             Assert.Contains("FirstPage", run.Screen);
         }
+
+        [Fact]
+        public void BackGoesBackThenOnTheMainPageAsksOnceAndASecondBackWithinASecondEndsTheApp()
+        {
+            using var run = new AppRun().PassGuide().Login();
+            Assert.Contains("SetPage", run.Tap("set"));
+            Assert.DoesNotContain("toast:", run.Do("back"));
+            Assert.Contains("MainPage", run.Screen);
+            Assert.Contains("toast: 再按一次退出程序", run.Do("back"));
+            run.Do("wait 1.2");
+            Assert.Contains("toast: 再按一次退出程序", run.Do("back"));
+            Assert.Contains("(app closed)", run.Do("back"));
+        }
     }
 }

@@ -75,7 +75,7 @@ namespace DaiLi.Pages
             rootGrid.Children.Add(topBar, 0, 0);
 
             topBar.LeftButtonClick += (sender, e) => {
-                this.Navigation.PopAsync();
+                if (Parent is NavigationPage) this.Navigation.PopAsync(); else this.Navigation.PopModalAsync();
             };
 
         }
@@ -137,7 +137,7 @@ namespace DaiLi.Pages
             {
                 Debug.WriteLine(countryName.Text + "   " + countryCode.Text);
                 Selected?.Invoke(model, e);
-                if (Device.RuntimePlatform == "iOS") 
+                if (Parent is NavigationPage)
                     this.Navigation.PopAsync();
                 else
                     this.Navigation.PopModalAsync();

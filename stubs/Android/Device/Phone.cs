@@ -326,7 +326,7 @@ namespace PhoneDevice
             string Arg(int i) => args.Length > i ? args[i] : throw new CommandException($"{verb}: missing argument");
             switch (verb)
             {
-                case "tap": return Tap(int.TryParse(rest, out _) ? Item(rest) : Find(rest) ?? throw new CommandException($"nothing on the screen says \"{rest}\""));
+                case "tap": return Tap(int.TryParse(rest, NumberStyles.None, CultureInfo.InvariantCulture, out _) ? Item(rest) : Find(rest) ?? throw new CommandException($"nothing on the screen says \"{rest}\""));
                 case "type": return TypeText(Item(Arg(0)), args.Length > 1 ? args[1] : "");
                 case "return": return Return(Item(Arg(0)));
                 case "pick": return Pick(Item(Arg(0)), Arg(1));
