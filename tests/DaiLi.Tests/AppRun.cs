@@ -22,9 +22,9 @@ namespace DaiLi.Tests
         public string Dir { get; } = Path.Combine(Path.GetTempPath(), "daili-test-" + Guid.NewGuid().ToString("N"));
         public Phone Phone { get; private set; }
 
-        public AppRun(bool start = true)
+        public AppRun(bool start = true, string dataFile = null)
         {
-            Server = ServerHost.Start("http://127.0.0.1:0");
+            Server = ServerHost.Start("http://127.0.0.1:0", dataFile);
             APIPath.Root = ServerHost.BoundUrl(Server);
             if (start) Launch();
         }

@@ -340,6 +340,10 @@ namespace PhoneDevice
                     return Drag(Item(Arg(0)), d[0], d.Length > 1 ? d[1] : 0);
                 case "back": return Back();
                 case "photo": return Photo(rest.Trim('"'));
+                case "home": // Home, then the app's icon again: the top activity stops and starts (resumes)
+                    var top = activities.LastOrDefault() ?? throw new CommandException("no activity");
+                    top.Pause(); top.Stop(); top.Start(); top.Resume();
+                    return null;
                 case "network":
                     if (rest != "on" && rest != "off") throw new CommandException("network on|off");
                     CrossConnectivity.SetConnected(rest == "on");

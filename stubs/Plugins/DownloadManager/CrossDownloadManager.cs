@@ -79,7 +79,7 @@ namespace Plugin.DownloadManager
             var args = new PropertyChangedEventArgs(name);
             var context = Context;
             if (context != null && SynchronizationContext.Current != context)
-                context.Post(_ => handler(this, args), null);
+                context.Send(_ => handler(this, args), null);
             else
                 handler(this, args);
         }
