@@ -64,11 +64,12 @@ namespace DaiLi.Tests
         {
             using var run = Start();
             run.Tap("我家");
+            run.Do($"end {run.Number("10 rows")}");
             Shows(run, "总人数：14人", "14 rows", "昵称: 李娜 | 手机号: 138****0002", "昵称: DORBEREL-0106");
             run.Tap("本月人数");
             Shows(run, "总人数：7人", "7 rows");
             run.Tap("全部");
-            Shows(run, "总人数：14人", "14 rows");
+            Shows(run, "总人数：14人", "10 rows");
             run.Tap("今日人数");
             run.Tap("logo_fly4");
             Shows(run, "总人数：0人", "0 rows", "toast: 没有数据");
@@ -77,7 +78,8 @@ namespace DaiLi.Tests
             run.Do($"refresh {run.Number("2 rows")}");
             Shows(run, "2 rows");
             run.Tap("家族");
-            Shows(run, "总人数：38人", "20 rows");
+            Shows(run, "总人数：38人", "10 rows");
+            run.Do($"end {run.Number("10 rows")}");
             run.Do($"end {run.Number("20 rows")}");
             run.Do($"end {run.Number("30 rows")}");
             Shows(run, "38 rows", "昵称: 王强");
@@ -88,7 +90,9 @@ namespace DaiLi.Tests
         {
             using var run = Start();
             run.Tap("我家");
+            run.Do($"end {run.Number("10 rows")}");
             run.Tap("昵称: 李娜");
+            run.Do($"end {run.Number("10 rows")}");
             Shows(run, "> TeamDetailPage", "李娜的团队", "共计：12人", "12 rows", "昵称: 王强");
             run.Tap("logo_fly1");
             Shows(run, "共计：9人", "9 rows", "昵称: 王强");
