@@ -174,7 +174,10 @@ namespace DaiLi.Pages
             phone.ButtonClick += (sender, e) =>
             {
                 var pg = new PhoneAreCodePage();
-                this.Navigation.PushAsync(pg);
+                if (Device.RuntimePlatform == Device.Android)
+                    this.Navigation.PushModalAsync(pg, false);
+                else
+                    this.Navigation.PushAsync(pg);
                 pg.Selected += (obj, evet) =>
                 {
                     var model = obj as Model.PhoneAreModel;

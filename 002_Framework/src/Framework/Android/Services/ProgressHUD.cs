@@ -34,6 +34,7 @@ namespace Framework.Droid
 
         public void showToast(string message, bool centered)
         {
+            dismiss();
             Toast.MakeText(Forms.Context, message, ToastLength.Short).Show();
         }
 
