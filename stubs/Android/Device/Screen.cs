@@ -141,7 +141,7 @@ namespace PhoneDevice
         // rowTexts: inside a row the labels make the row's text; other elements are numbered as everywhere.
         void Walk(Element element, List<string> rowTexts)
         {
-            if (element == null || element is VisualElement ve && !ve.IsVisible) return;
+            if (element == null || element is VisualElement ve && !ve.IsVisible && !(ve is Picker && ve.IsFocused)) return; // a focused picker shows its dialog
             var renderer = Renderer(element);
             var before = items.Count;
             switch (element)
@@ -333,6 +333,7 @@ namespace PhoneDevice
             if (index < 0 && int.TryParse(choice, out var n) && n >= 1 && n <= options.Count) index = n - 1;
             if (index < 0) return $"no item \"{choice}\"";
             picker.SelectedIndex = index;
+            picker.Unfocus();
             return null;
         }
 
