@@ -174,10 +174,7 @@ namespace DaiLi.Pages
             phone.ButtonClick += (sender, e) =>
             {
                 var pg = new PhoneAreCodePage();
-                if (Device.RuntimePlatform == Device.Android)
-                    this.Navigation.PushModalAsync(pg, false);
-                else
-                    this.Navigation.PushAsync(pg);
+                this.Navigation.PushAsync(pg);
                 pg.Selected += (obj, evet) =>
                 {
                     var model = obj as Model.PhoneAreModel;
