@@ -354,7 +354,7 @@ namespace PhoneDevice
         }
 
         public const string Commands = "tap N|TEXT, type N TEXT, return N, pick N ITEM, refresh N, end N, swipe [N] left|right, "
-            + "drag N [DX [DY]], back, photo PATH, network off|on, wait SECONDS, screen, quit";
+            + "drag N [DX [DY]], back, home, photo PATH, network off|on, wait SECONDS, screen, quit";
 
         Item Item(string number)
         {
