@@ -3,13 +3,10 @@ using System;
 namespace DaiLi.Utils
 {
     /// <summary>
-    /// 接口返回数据，Code == 0 为成功
+    /// 接口返回数据，同 APIResultModel
     /// </summary>
-    public class APIResult<T>
+    public class APIResult<T> : DaiLi.Model.APIResultModel<T>
     {
-        public int Code { get; set; }
-        public string Message { get; set; }
-        public T Data { get; set; }
     }
 
     /// <summary>
