@@ -86,7 +86,7 @@ public class Routes
 
     // ---- replies -------------------------------------------------------------------------------------------------
     public static object Ok(object data, string message = "成功") => new { Code = 0, Message = message, Data = data };
-    public static object Fail(string message, int code = 1) => new { Code = code, Message = message, Data = (object)null };
+    public static object Fail(string message, int code = 1) => new { Code = code, Message = message };   // no Data: a typed value (bool) stays its default
     static decimal M(decimal d) => Math.Round(d, 2) + 0.00m;
     static string T(DateTime t) => t.ToString("yyyy-MM-dd HH:mm:ss");
     static List<T> Page<T>(IEnumerable<T> items, int? page, int size) => items.Skip(Math.Max(0, page ?? 0) * size).Take(size).ToList();

@@ -200,6 +200,7 @@ namespace Xamarin.Forms
 	public abstract class NavigableElement : Element
 	{
 		INavigation _detached;
+		internal NavigationPage Leaving; // popped, but joined to its stack until the pop completes (as the renderer's pop task)
 
 		/// <summary>The navigation of the NavigationPage this element is in; else the application's (modal pages, MainPage); else one joined to nothing.</summary>
 		public INavigation Navigation
@@ -211,6 +212,7 @@ namespace Xamarin.Forms
 					if (e is NavigationPage np) return np.StackNavigation;
 					if (e is Application app) return app.AppNavigation;
 				}
+				if (Leaving != null) return Leaving.StackNavigation;
 				return _detached ?? (_detached = new DetachedNavigation());
 			}
 		}

@@ -207,6 +207,8 @@ namespace Xamarin.Forms
 			bool shown = HasAppeared;
 			if (shown) page.SendDisappearing();
 			InternalChildren.Remove(page);
+			page.Leaving = this;
+			Device.BeginInvokeOnMainThread(() => page.Leaving = null);
 			SetValue(CurrentPagePropertyKey, InternalChildren.Last());
 			if (shown) CurrentPage.SendAppearing();
 			Popped?.Invoke(this, new NavigationEventArgs(page));

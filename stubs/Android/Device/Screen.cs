@@ -148,7 +148,7 @@ namespace PhoneDevice
             {
                 case ContentPage page: Walk(page.Content, rowTexts); break;
                 case Label label:
-                    var text = label.Text ?? label.FormattedText?.ToString();
+                    var text = label.TextColor.A == 0 && !label.TextColor.IsDefault ? null : label.Text ?? label.FormattedText?.ToString();   // transparent text: unseen
                     if (rowTexts != null && !HasTap(label)) { if (!string.IsNullOrEmpty(text)) rowTexts.Add(text); }
                     else if (!string.IsNullOrEmpty(text) || HasTap(label)) Add("label", text, label);
                     break;

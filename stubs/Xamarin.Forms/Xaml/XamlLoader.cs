@@ -54,17 +54,8 @@ namespace Xamarin.Forms.Xaml
                 throw new XamlParseException(e.Message, null, e);
             }
 
-            INameScope scope = null;
-            var bindable = view as BindableObject;
-            if (bindable != null)
-            {
-                scope = NameScope.GetNameScope(bindable);
-                if (scope == null)
-                {
-                    scope = new NameScope();
-                    NameScope.SetNameScope(bindable, scope);
-                }
-            }
+            INameScope scope = new NameScope(); // each load has a scope of its own, as Xamarin.Forms' loader
+            if (view is BindableObject bindable) NameScope.SetNameScope(bindable, scope);
             var loader = new XamlLoader(view, callingAssembly, scope ?? new NameScope(), new List<object>());
             loader.Populate(view, document.Root);
             loader.RunDeferred();

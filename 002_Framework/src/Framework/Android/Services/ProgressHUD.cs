@@ -34,6 +34,7 @@ namespace Framework.Droid
 
         public void showToast(string message, bool centered)
         {
+            dismiss(); // one HUD at a time: the message takes the loading box's place
             Toast.MakeText(Forms.Context, message, ToastLength.Short).Show();
         }
 

@@ -188,7 +188,7 @@ namespace DaiLi.Pages.PopUpPage
                     {
                         PopupNavigation.PopAsync(true);
                        WithdrawalItemDetialPage page = new WithdrawalItemDetialPage(result.Data);
-                        Navigation.PushAsync(page);
+                        Application.Current.MainPage.Navigation.PushAsync(page);
                     });
 
 

@@ -40,6 +40,7 @@ namespace DaiLi.Pages.Withdrawal
 
 		private void InitViews()
 		{
+			topBar = new DefaultNavigatioinBar("明细", 40);
 			rootGrid.BackgroundColor = Color.FromRgb(242, 242, 242);
 			//加载导航栏
             topBar.BackgroundColor = Color.Black;
