@@ -34,7 +34,7 @@ namespace Framework.Droid
 
         public void showToast(string message, bool centered)
         {
-            dismiss(); // one HUD at a time: the message takes the loading box's place
+            dismiss();
             Toast.MakeText(Forms.Context, message, ToastLength.Short).Show();
         }
 
