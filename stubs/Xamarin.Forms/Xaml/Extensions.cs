@@ -2,9 +2,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
-using System.Linq;
 using System.Reflection;
-using System.Xml.Linq;
 
 namespace Xamarin.Forms.Xaml
 {
@@ -24,20 +22,11 @@ namespace Xamarin.Forms.Xaml
             return view;
         }
 
-        // Builds the tree described by a XAML string onto view.
-        public static TXaml LoadFromXaml<TXaml>(this TXaml view, string xaml)
-        {
-            if (view == null)
-                throw new ArgumentNullException(nameof(view));
-            XamlLoader.Load(view, xaml, view.GetType().Assembly);
-            return view;
-        }
-
         static string FindXaml(Type type)
         {
             Assembly assembly = type.Assembly;
 
-            // 1. The id the build step recorded for this type.
+            // The id the build step recorded for this type.
             foreach (XamlResourceIdAttribute attribute in assembly.GetCustomAttributes<XamlResourceIdAttribute>())
             {
                 if (attribute.Type == type)
@@ -46,22 +35,6 @@ namespace Xamarin.Forms.Xaml
                     if (text != null)
                         return text;
                 }
-            }
-
-            // 2. A resource named after the class.
-            string byName = ReadResource(assembly, type.FullName + ".xaml");
-            if (byName != null)
-                return byName;
-
-            // 3. Any embedded .xaml whose x:Class names the type.
-            foreach (string name in assembly.GetManifestResourceNames())
-            {
-                if (!name.EndsWith(".xaml", StringComparison.OrdinalIgnoreCase))
-                    continue;
-                string text = ReadResource(assembly, name);
-                string cls = ReadClass(text);
-                if (cls != null && cls == type.FullName)
-                    return text;
             }
 
             throw new XamlParseException(string.Format("No embedded XAML resource found for {0} in assembly {1}.", type.FullName, assembly.GetName().Name));
@@ -75,21 +48,6 @@ namespace Xamarin.Forms.Xaml
                     return null;
                 using (var reader = new StreamReader(stream))
                     return reader.ReadToEnd();
-            }
-        }
-
-        static string ReadClass(string xaml)
-        {
-            try
-            {
-                XElement root = XDocument.Parse(xaml).Root;
-                XAttribute attribute = root.Attributes().FirstOrDefault(a => a.Name.LocalName == "Class" &&
-                    (a.Name.NamespaceName == XamlLoader.X2009 || a.Name.NamespaceName == XamlLoader.X2006));
-                return attribute?.Value.Trim();
-            }
-            catch (System.Xml.XmlException)
-            {
-                return null;
             }
         }
     }

@@ -34,7 +34,6 @@ namespace Xamarin.Forms.Xaml
     [Flags]
     public enum XamlCompilationOptions
     {
-        Skip = 1 << 0,
         Compile = 1 << 1
     }
 
@@ -52,8 +51,6 @@ namespace Xamarin.Forms.Xaml
 
     public class XamlParseException : Exception
     {
-        public IXmlLineInfo XmlInfo { get; }
-
         public XamlParseException(string message) : base(message)
         {
         }
@@ -61,7 +58,6 @@ namespace Xamarin.Forms.Xaml
         public XamlParseException(string message, IXmlLineInfo xmlInfo, Exception innerException = null)
             : base(FormatMessage(message, xmlInfo), innerException)
         {
-            XmlInfo = xmlInfo;
         }
 
         static string FormatMessage(string message, IXmlLineInfo xmlInfo)

@@ -1,11 +1,10 @@
-// Stand-in for Xamarin.Forms: the parser of XAML markup extensions ({Binding Path, StringFormat='{0}'}, {x:Static a:B.C} ...).
+// Stand-in for Xamarin.Forms: the parser of XAML markup extensions ({Binding Path}).
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace Xamarin.Forms.Xaml
 {
-    // One parsed "{Name positional, Key=Value, ...}"; a value is a string or a nested XamlMarkup.
+    // One parsed "{Name positional, Key=Value, ...}"; a value is a string.
     internal sealed class XamlMarkup
     {
         public string Name;
@@ -23,121 +22,28 @@ namespace Xamarin.Forms.Xaml
 
         public static XamlMarkup Parse(string text)
         {
-            int pos = 0;
             string s = text.Trim();
-            XamlMarkup markup = ParseAt(s, ref pos);
-            SkipSpaces(s, ref pos);
-            if (pos != s.Length)
-                throw new XamlParseException("Unexpected text after markup extension: " + text);
-            return markup;
-        }
-
-        static XamlMarkup ParseAt(string s, ref int pos)
-        {
-            if (pos >= s.Length || s[pos] != '{')
-                throw new XamlParseException("Markup extension expected: " + s);
-            pos++;
-            SkipSpaces(s, ref pos);
-            int start = pos;
-            while (pos < s.Length && !char.IsWhiteSpace(s[pos]) && s[pos] != '}' && s[pos] != ',')
-                pos++;
-            var markup = new XamlMarkup { Name = s.Substring(start, pos - start) };
+            if (!s.EndsWith("}", StringComparison.Ordinal))
+                throw new XamlParseException("Unterminated markup extension: " + text);
+            s = s.Substring(1, s.Length - 2).Trim();
+            int space = s.IndexOfAny(new[] { ' ', '\t', '\r', '\n', ',' });
+            var markup = new XamlMarkup { Name = space < 0 ? s : s.Substring(0, space) };
             if (markup.Name.Length == 0)
-                throw new XamlParseException("Markup extension without a name: " + s);
-
-            while (true)
+                throw new XamlParseException("Markup extension without a name: " + text);
+            if (space < 0)
+                return markup;
+            foreach (string part in s.Substring(space).Split(','))
             {
-                SkipSpaces(s, ref pos);
-                if (pos >= s.Length)
-                    throw new XamlParseException("Unterminated markup extension: " + s);
-                if (s[pos] == '}')
-                {
-                    pos++;
-                    return markup;
-                }
-                if (s[pos] == ',')
-                {
-                    pos++;
+                string p = part.Trim();
+                if (p.Length == 0)
                     continue;
-                }
-                object first = ReadValue(s, ref pos, true);
-                SkipSpaces(s, ref pos);
-                if (pos < s.Length && s[pos] == '=' && first is string)
-                {
-                    pos++;
-                    SkipSpaces(s, ref pos);
-                    object value = ReadValue(s, ref pos, false);
-                    markup.Named.Add(new KeyValuePair<string, object>(((string)first).Trim(), value));
-                }
+                int eq = p.IndexOf('=');
+                if (eq > 0)
+                    markup.Named.Add(new KeyValuePair<string, object>(p.Substring(0, eq).Trim(), p.Substring(eq + 1).Trim()));
                 else
-                {
-                    markup.Positional.Add(first);
-                }
+                    markup.Positional.Add(p);
             }
-        }
-
-        // Reads a quoted string, a nested markup extension, or plain text up to ',' '}' (and '=' for a key).
-        static object ReadValue(string s, ref int pos, bool mayBeKey)
-        {
-            if (pos < s.Length && (s[pos] == '\'' || s[pos] == '"'))
-            {
-                char quote = s[pos++];
-                var sb = new StringBuilder();
-                while (pos < s.Length && s[pos] != quote)
-                {
-                    if (s[pos] == '\\' && pos + 1 < s.Length)
-                        pos++;
-                    sb.Append(s[pos++]);
-                }
-                if (pos >= s.Length)
-                    throw new XamlParseException("Unterminated quoted value in markup extension: " + s);
-                pos++;
-                return sb.ToString();
-            }
-            if (pos < s.Length && s[pos] == '{')
-            {
-                if (pos + 1 < s.Length && s[pos + 1] == '}')
-                {
-                    pos += 2;
-                    return ReadPlain(s, ref pos, mayBeKey);
-                }
-                // "{0:N2}" (a format, not markup) is taken literally, braces balanced.
-                if (pos + 1 < s.Length && char.IsDigit(s[pos + 1]))
-                    return ReadPlain(s, ref pos, mayBeKey);
-                return ParseAt(s, ref pos);
-            }
-            return ReadPlain(s, ref pos, mayBeKey);
-        }
-
-        static string ReadPlain(string s, ref int pos, bool mayBeKey)
-        {
-            var sb = new StringBuilder();
-            int depth = 0;
-            while (pos < s.Length)
-            {
-                char c = s[pos];
-                if (depth == 0 && (c == ',' || c == '}' || (mayBeKey && c == '=')))
-                    break;
-                if (c == '\\' && pos + 1 < s.Length)
-                {
-                    sb.Append(s[pos + 1]);
-                    pos += 2;
-                    continue;
-                }
-                if (c == '{')
-                    depth++;
-                else if (c == '}')
-                    depth--;
-                sb.Append(c);
-                pos++;
-            }
-            return sb.ToString().Trim();
-        }
-
-        static void SkipSpaces(string s, ref int pos)
-        {
-            while (pos < s.Length && char.IsWhiteSpace(s[pos]))
-                pos++;
+            return markup;
         }
     }
 }

@@ -1,10 +1,8 @@
 // Stand-in for Xamarin.Forms: resolving XAML element names (xmlns + local name) to CLR types.
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Xml.Linq;
 
 namespace Xamarin.Forms.Xaml
 {
@@ -14,42 +12,9 @@ namespace Xamarin.Forms.Xaml
 
         static readonly ConcurrentDictionary<string, Type> cache = new ConcurrentDictionary<string, Type>();
 
-        static readonly Dictionary<string, Type> xTypes = new Dictionary<string, Type>
-        {
-            { "String", typeof(string) }, { "Object", typeof(object) }, { "Boolean", typeof(bool) },
-            { "Char", typeof(char) }, { "Byte", typeof(byte) }, { "Int16", typeof(short) }, { "Int32", typeof(int) },
-            { "Int64", typeof(long) }, { "Single", typeof(float) }, { "Double", typeof(double) },
-            { "Decimal", typeof(decimal) }, { "TimeSpan", typeof(TimeSpan) }, { "DateTime", typeof(DateTime) },
-            { "Uri", typeof(Uri) }, { "Type", typeof(Type) }
-        };
-
         public static bool IsXNamespace(string ns)
         {
-            return ns == XamlLoader.X2009 || ns == XamlLoader.X2006;
-        }
-
-        // The x: primitive named localName (x:String, x:Double ...), or null.
-        public static Type GetXType(string localName)
-        {
-            Type type;
-            return xTypes.TryGetValue(localName, out type) ? type : null;
-        }
-
-        // Resolves "prefix:Name" (or "Name") written inside an attribute value or a markup extension.
-        public static Type Resolve(string qualifiedName, XElement context, Assembly callingAssembly)
-        {
-            string prefix = null;
-            string name = qualifiedName.Trim();
-            int colon = name.IndexOf(':');
-            if (colon >= 0)
-            {
-                prefix = name.Substring(0, colon);
-                name = name.Substring(colon + 1);
-            }
-            XNamespace ns = prefix == null ? context.GetDefaultNamespace() : context.GetNamespaceOfPrefix(prefix);
-            if (ns == null)
-                return null;
-            return Resolve(ns.NamespaceName, name, callingAssembly);
+            return ns == XamlLoader.X2009;
         }
 
         public static Type Resolve(string xmlns, string name, Assembly callingAssembly)
@@ -66,21 +31,13 @@ namespace Xamarin.Forms.Xaml
 
         static Type ResolveCore(string xmlns, string name, Assembly callingAssembly)
         {
-            if (IsXNamespace(xmlns))
-                return GetXType(name);
-
-            if (xmlns == FormsNs || xmlns == FormsNs + "/design" || xmlns == "")
-            {
-                return FindType("Xamarin.Forms." + name, typeof(BindableObject).Assembly, callingAssembly)
-                    ?? FindType("Xamarin.Forms.Xaml." + name, typeof(BindableObject).Assembly, callingAssembly);
-            }
+            if (xmlns == FormsNs)
+                return FindType("Xamarin.Forms." + name, typeof(BindableObject).Assembly, callingAssembly);
 
             string clr = null;
             string assemblyName = null;
             if (xmlns.StartsWith("clr-namespace:", StringComparison.Ordinal))
                 clr = xmlns.Substring("clr-namespace:".Length);
-            else if (xmlns.StartsWith("using:", StringComparison.Ordinal))
-                clr = xmlns.Substring("using:".Length);
             if (clr == null)
                 return null;
             string[] parts = clr.Split(';');
