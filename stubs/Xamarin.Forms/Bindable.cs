@@ -77,11 +77,6 @@ namespace Xamarin.Forms
 			BindingPropertyChangingDelegate propertyChanging = null, CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
 			=> new BindablePropertyKey(new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, propertyChanging, coerceValue, defaultValueCreator, true));
 
-		public static BindablePropertyKey CreateAttachedReadOnly(string propertyName, Type returnType, Type declaringType, object defaultValue,
-			BindingMode defaultBindingMode = BindingMode.OneWayToSource, ValidateValueDelegate validateValue = null, BindingPropertyChangedDelegate propertyChanged = null,
-			BindingPropertyChangingDelegate propertyChanging = null, CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
-			=> CreateReadOnly(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, propertyChanging, coerceValue, defaultValueCreator);
-
 		[Obsolete("Create<> (generic) is obsolete as of version 2.1.0 and is no longer supported.")]
 		public static BindableProperty Create<TDeclarer, TPropertyType>(Expression<Func<TDeclarer, TPropertyType>> getter, TPropertyType defaultValue,
 			BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate<TPropertyType> validateValue = null,
@@ -269,18 +264,6 @@ namespace Xamarin.Forms
 		}
 
 		/// <summary>The binding set on a property (null if none).</summary>
-		internal BindingBase GetBinding(BindableProperty property) => _slots.TryGetValue(property, out var s) ? s.Binding : null;
-
-		protected void ApplyBindings()
-		{
-			foreach (var kv in _slots.ToList())
-				if (kv.Value.Expression != null && kv.Key != BindingContextProperty) kv.Value.Expression.Apply(BindingContext);
-		}
-
-		protected void UnapplyBindings()
-		{
-			foreach (var kv in _slots.ToList()) kv.Value.Expression?.Unapply();
-		}
 
 		/// <summary>Converts a value to a property's type: implicit operators (string to ImageSource ...), enums, IConvertible, ToString.</summary>
 		internal static bool TryConvert(object value, Type type, out object result)
@@ -349,7 +332,6 @@ namespace Xamarin.Forms
 		public IValueConverter Converter { get; set; }
 		public object ConverterParameter { get; set; }
 		public object Source { get; set; }
-		public string UpdateSourceEventName { get; set; }
 
 		internal override BindingExpression CreateExpression(BindableObject target, BindableProperty property) => new BindingExpression(this, target, property);
 	}

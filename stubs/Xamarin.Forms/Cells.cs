@@ -11,21 +11,15 @@ namespace Xamarin.Forms
 {
 	public abstract class Cell : Element
 	{
-		public const int DefaultCellHeight = 40;
 		public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create("IsEnabled", typeof(bool), typeof(Cell), true);
 		double _height = -1;
-		readonly ObservableCollection<MenuItem> _contextActions = new ObservableCollection<MenuItem>();
 
 		public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty); set => SetValue(IsEnabledProperty, value); }
 		public double Height { get => _height; set { if (_height == value) return; OnPropertyChanging(); _height = value; OnPropertyChanged(); } }
-		public double RenderHeight => _height > 0 ? _height : (Parent as ListView)?.RowHeight > 0 ? ((ListView)Parent).RowHeight : (Parent as TableView)?.RowHeight > 0 ? ((TableView)Parent).RowHeight : DefaultCellHeight;
-		public IList<MenuItem> ContextActions => _contextActions;
-		public bool HasContextActions => _contextActions.Count > 0;
 
 		public event EventHandler Appearing;
 		public event EventHandler Disappearing;
 		public event EventHandler Tapped;
-		public event EventHandler ForceUpdateSizeRequested;
 
 		protected virtual void OnAppearing() => Appearing?.Invoke(this, EventArgs.Empty);
 		protected virtual void OnDisappearing() => Disappearing?.Invoke(this, EventArgs.Empty);
@@ -35,7 +29,6 @@ namespace Xamarin.Forms
 		public void SendTapped() => OnTapped();
 		public void SendAppearing() => OnAppearing();
 		public void SendDisappearing() => OnDisappearing();
-		public void ForceUpdateSize() => ForceUpdateSizeRequested?.Invoke(this, EventArgs.Empty);
 	}
 
 	[ContentProperty("View")]
@@ -80,12 +73,6 @@ namespace Xamarin.Forms
 		}
 	}
 
-	public class ImageCell : TextCell
-	{
-		public static readonly BindableProperty ImageSourceProperty = BindableProperty.Create("ImageSource", typeof(ImageSource), typeof(ImageCell), null);
-		public ImageSource ImageSource { get => (ImageSource)GetValue(ImageSourceProperty); set => SetValue(ImageSourceProperty, value); }
-	}
-
 	public class SwitchCell : Cell
 	{
 		public static readonly BindableProperty OnProperty = BindableProperty.Create("On", typeof(bool), typeof(SwitchCell), false, BindingMode.TwoWay,
@@ -94,54 +81,6 @@ namespace Xamarin.Forms
 		public bool On { get => (bool)GetValue(OnProperty); set => SetValue(OnProperty, value); }
 		public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
 		public event EventHandler<ToggledEventArgs> OnChanged;
-	}
-
-	public class EntryCell : Cell
-	{
-		public static readonly BindableProperty TextProperty = BindableProperty.Create("Text", typeof(string), typeof(EntryCell), null, BindingMode.TwoWay);
-		public static readonly BindableProperty LabelProperty = BindableProperty.Create("Label", typeof(string), typeof(EntryCell), null);
-		public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create("Placeholder", typeof(string), typeof(EntryCell), null);
-		public static readonly BindableProperty KeyboardProperty = BindableProperty.Create("Keyboard", typeof(Keyboard), typeof(EntryCell), Keyboard.Default);
-		public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
-		public string Label { get => (string)GetValue(LabelProperty); set => SetValue(LabelProperty, value); }
-		public string Placeholder { get => (string)GetValue(PlaceholderProperty); set => SetValue(PlaceholderProperty, value); }
-		public Keyboard Keyboard { get => (Keyboard)GetValue(KeyboardProperty); set => SetValue(KeyboardProperty, value); }
-		public event EventHandler Completed;
-		public void SendCompleted() => Completed?.Invoke(this, EventArgs.Empty);
-	}
-
-	public class MenuItem : Element
-	{
-		public static readonly BindableProperty TextProperty = BindableProperty.Create("Text", typeof(string), typeof(MenuItem), null);
-		public static readonly BindableProperty IconProperty = BindableProperty.Create("Icon", typeof(FileImageSource), typeof(MenuItem), null);
-		public static readonly BindableProperty CommandProperty = BindableProperty.Create("Command", typeof(ICommand), typeof(MenuItem), null);
-		public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create("CommandParameter", typeof(object), typeof(MenuItem), null);
-		public static readonly BindableProperty IsDestructiveProperty = BindableProperty.Create("IsDestructive", typeof(bool), typeof(MenuItem), false);
-		public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
-		public FileImageSource Icon { get => (FileImageSource)GetValue(IconProperty); set => SetValue(IconProperty, value); }
-		public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
-		public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-		public bool IsDestructive { get => (bool)GetValue(IsDestructiveProperty); set => SetValue(IsDestructiveProperty, value); }
-		public event EventHandler Clicked;
-		/// <summary>Controller: the item was chosen. Runs Command, raises Clicked.</summary>
-		public void Activate()
-		{
-			var cmd = Command;
-			if (cmd != null && cmd.CanExecute(CommandParameter)) cmd.Execute(CommandParameter);
-			Clicked?.Invoke(this, EventArgs.Empty);
-		}
-	}
-
-	public class ToolbarItem : MenuItem
-	{
-		public ToolbarItem() { }
-		public ToolbarItem(string name, string icon, Action activated, ToolbarItemOrder order = ToolbarItemOrder.Default, int priority = 0)
-		{
-			Text = name; Icon = icon; Order = order; Priority = priority;
-			if (activated != null) Clicked += (s, e) => activated();
-		}
-		public ToolbarItemOrder Order { get; set; }
-		public int Priority { get; set; }
 	}
 
 	public abstract class ElementTemplate
@@ -170,7 +109,7 @@ namespace Xamarin.Forms
 		/// <summary>Creates the content and applies the template's values and bindings.</summary>
 		internal object CreateFor(object item, BindableObject container)
 		{
-			var template = this is DataTemplateSelector sel ? sel.SelectTemplate(item, container) : this;
+			var template = this;
 			var content = template.CreateContent();
 			if (content is BindableObject b)
 			{
@@ -178,17 +117,6 @@ namespace Xamarin.Forms
 				foreach (var kv in template.Bindings) b.SetBinding(kv.Key, kv.Value);
 			}
 			return content;
-		}
-	}
-
-	public abstract class DataTemplateSelector : DataTemplate
-	{
-		protected abstract DataTemplate OnSelectTemplate(object item, BindableObject container);
-		public DataTemplate SelectTemplate(object item, BindableObject container)
-		{
-			var t = OnSelectTemplate(item, container);
-			if (t is DataTemplateSelector) throw new NotSupportedException("DataTemplateSelector.OnSelectTemplate must not return another DataTemplateSelector");
-			return t;
 		}
 	}
 
@@ -239,7 +167,6 @@ namespace Xamarin.Forms
 		readonly List<INotifyCollectionChanged> _watched = new List<INotifyCollectionChanged>();
 
 		public ListView() { }
-		public ListView(ListViewCachingStrategy strategy) { CachingStrategy = strategy; }
 
 		public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
 		public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
@@ -251,15 +178,12 @@ namespace Xamarin.Forms
 		public ICommand RefreshCommand { get => (ICommand)GetValue(RefreshCommandProperty); set => SetValue(RefreshCommandProperty, value); }
 		public bool IsGroupingEnabled { get => (bool)GetValue(IsGroupingEnabledProperty); set => SetValue(IsGroupingEnabledProperty, value); }
 		public DataTemplate GroupHeaderTemplate { get => (DataTemplate)GetValue(GroupHeaderTemplateProperty); set => SetValue(GroupHeaderTemplateProperty, value); }
-		public BindingBase GroupDisplayBinding { get; set; }
-		public BindingBase GroupShortNameBinding { get; set; }
 		public object Header { get => GetValue(HeaderProperty); set => SetValue(HeaderProperty, value); }
 		public DataTemplate HeaderTemplate { get => (DataTemplate)GetValue(HeaderTemplateProperty); set => SetValue(HeaderTemplateProperty, value); }
 		public object Footer { get => GetValue(FooterProperty); set => SetValue(FooterProperty, value); }
 		public DataTemplate FooterTemplate { get => (DataTemplate)GetValue(FooterTemplateProperty); set => SetValue(FooterTemplateProperty, value); }
 		public SeparatorVisibility SeparatorVisibility { get => (SeparatorVisibility)GetValue(SeparatorVisibilityProperty); set => SetValue(SeparatorVisibilityProperty, value); }
 		public Color SeparatorColor { get => (Color)GetValue(SeparatorColorProperty); set => SetValue(SeparatorColorProperty, value); }
-		public ListViewCachingStrategy CachingStrategy { get; }
 
 		public event EventHandler<ItemVisibilityEventArgs> ItemAppearing;
 		public event EventHandler<ItemVisibilityEventArgs> ItemDisappearing;
@@ -471,7 +395,6 @@ namespace Xamarin.Forms
 
 		public int RowHeight { get => (int)GetValue(RowHeightProperty); set => SetValue(RowHeightProperty, value); }
 		public bool HasUnevenRows { get => (bool)GetValue(HasUnevenRowsProperty); set => SetValue(HasUnevenRowsProperty, value); }
-		public TableIntent Intent { get; set; } = TableIntent.Data;
 
 		public TableRoot Root
 		{

@@ -28,7 +28,6 @@ namespace Xamarin.Forms
 		[Obsolete("TargetPlatform is obsolete as of version 2.3.4. Please use RuntimePlatform instead.")]
 		public static TargetPlatform OS => RuntimePlatform == iOS ? TargetPlatform.iOS : RuntimePlatform == Android ? TargetPlatform.Android : TargetPlatform.Other;
 
-		public static bool IsInvokeRequired => SynchronizationContext.Current != DeviceHost.MainContext;
 
 		/// <summary>Queues the action on the device's main loop.</summary>
 		public static void BeginInvokeOnMainThread(Action action) => DeviceHost.Post(action);
@@ -136,7 +135,6 @@ namespace Xamarin.Forms
 		protected HandlerAttribute(Type handler, Type target) { HandlerType = handler; TargetType = target; }
 		internal Type HandlerType { get; }
 		internal Type TargetType { get; }
-		public virtual bool ShouldRegister() => true;
 	}
 
 	/// <summary>[assembly: ExportRenderer(typeof(Element), typeof(Renderer))]; Internals.Registrar.Registered.GetHandlerType finds it.</summary>
@@ -145,53 +143,4 @@ namespace Xamarin.Forms
 		public ExportRendererAttribute(Type handler, Type target) : base(target, handler) { }
 	}
 
-	public sealed class ExportCellAttribute : HandlerAttribute
-	{
-		public ExportCellAttribute(Type handler, Type target) : base(target, handler) { }
-	}
-
-	public sealed class ExportImageSourceHandlerAttribute : HandlerAttribute
-	{
-		public ExportImageSourceHandlerAttribute(Type handler, Type target) : base(target, handler) { }
-	}
-
-	public static class MessagingCenter
-	{
-		sealed class Subscription { public WeakReference Subscriber; public string Message; public Type Sender; public Type Args; public object Source; public Delegate Callback; }
-		static readonly List<Subscription> _subs = new List<Subscription>();
-
-		public static void Send<TSender, TArgs>(TSender sender, string message, TArgs args) where TSender : class => Send(sender, typeof(TSender), message, typeof(TArgs), args, true);
-		public static void Send<TSender>(TSender sender, string message) where TSender : class => Send(sender, typeof(TSender), message, null, null, false);
-
-		static void Send(object sender, Type senderType, string message, Type argsType, object args, bool hasArgs)
-		{
-			List<Subscription> targets;
-			lock (_subs)
-			{
-				_subs.RemoveAll(s => !s.Subscriber.IsAlive);
-				targets = _subs.Where(s => s.Message == message && s.Sender == senderType && s.Args == argsType && (s.Source == null || s.Source == sender)).ToList();
-			}
-			foreach (var t in targets) if (hasArgs) t.Callback.DynamicInvoke(sender, args); else t.Callback.DynamicInvoke(sender);
-		}
-
-		public static void Subscribe<TSender, TArgs>(object subscriber, string message, Action<TSender, TArgs> callback, TSender source = null) where TSender : class
-			=> Add(subscriber, message, typeof(TSender), typeof(TArgs), source, callback);
-		public static void Subscribe<TSender>(object subscriber, string message, Action<TSender> callback, TSender source = null) where TSender : class
-			=> Add(subscriber, message, typeof(TSender), null, source, callback);
-
-		static void Add(object subscriber, string message, Type sender, Type args, object source, Delegate callback)
-		{
-			if (subscriber == null) throw new ArgumentNullException(nameof(subscriber));
-			if (callback == null) throw new ArgumentNullException(nameof(callback));
-			lock (_subs) _subs.Add(new Subscription { Subscriber = new WeakReference(subscriber), Message = message, Sender = sender, Args = args, Source = source, Callback = callback });
-		}
-
-		public static void Unsubscribe<TSender, TArgs>(object subscriber, string message) where TSender : class => Remove(subscriber, message, typeof(TSender), typeof(TArgs));
-		public static void Unsubscribe<TSender>(object subscriber, string message) where TSender : class => Remove(subscriber, message, typeof(TSender), null);
-
-		static void Remove(object subscriber, string message, Type sender, Type args)
-		{
-			lock (_subs) _subs.RemoveAll(s => s.Subscriber.Target == subscriber && s.Message == message && s.Sender == sender && s.Args == args);
-		}
-	}
 }

@@ -36,8 +36,6 @@ namespace Xamarin.Forms
 
 	public class ResourceDictionary : Dictionary<string, object>
 	{
-		public ResourceDictionary MergedWith { get; set; }
-		public ICollection<ResourceDictionary> MergedDictionaries { get; } = new List<ResourceDictionary>();
 	}
 
 	/// <summary>A list of child elements that tells its owner when children come and go (sets and clears Parent).</summary>
@@ -108,7 +106,6 @@ namespace Xamarin.Forms
 
 		public Guid Id { get; } = Guid.NewGuid();
 		public string StyleId { get; set; }
-		public string AutomationId { get; set; }
 		public static readonly BindableProperty ClassIdProperty = BindableProperty.Create("ClassId", typeof(string), typeof(Element), null);
 		public string ClassId { get => (string)GetValue(ClassIdProperty); set => SetValue(ClassIdProperty, value); }
 
@@ -131,7 +128,6 @@ namespace Xamarin.Forms
 			}
 		}
 
-		public Element RealParent => _parent;
 
 		protected virtual void OnParentSet() { }
 
@@ -218,13 +214,7 @@ namespace Xamarin.Forms
 		}
 	}
 
-	public interface IAnimatable
-	{
-		void BatchBegin();
-		void BatchCommit();
-	}
-
-	public class VisualElement : NavigableElement, IAnimatable
+	public class VisualElement : NavigableElement
 	{
 		public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create("IsVisible", typeof(bool), typeof(VisualElement), true);
 		public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create("IsEnabled", typeof(bool), typeof(VisualElement), true);
@@ -278,14 +268,12 @@ namespace Xamarin.Forms
 		public double Y => (double)GetValue(YProperty);
 		public double Width => (double)GetValue(WidthProperty);
 		public double Height => (double)GetValue(HeightProperty);
-		public Rectangle Bounds => new Rectangle(X, Y, Width, Height);
 		public bool IsFocused => (bool)GetValue(IsFocusedProperty);
 		public ResourceDictionary Resources { get; set; } = new ResourceDictionary();
 
 		public event EventHandler<FocusEventArgs> Focused;
 		public event EventHandler<FocusEventArgs> Unfocused;
 		public event EventHandler SizeChanged;
-		public event EventHandler MeasureInvalidated;
 		public event EventHandler ChildrenReordered;
 
 		void RequestChanged()
@@ -322,7 +310,6 @@ namespace Xamarin.Forms
 
 		protected virtual void OnSizeAllocated(double width, double height) { }
 
-		protected void InvalidateMeasure() => MeasureInvalidated?.Invoke(this, EventArgs.Empty);
 
 		protected void OnChildrenReordered() => ChildrenReordered?.Invoke(this, EventArgs.Empty);
 
@@ -342,8 +329,6 @@ namespace Xamarin.Forms
 			Unfocused?.Invoke(this, new FocusEventArgs(this, false));
 		}
 
-		public void BatchBegin() { }
-		public void BatchCommit() { }
 	}
 
 	public class View : VisualElement

@@ -63,7 +63,6 @@ namespace Xamarin.Forms.Internals
 			}
 		}
 
-		public static bool HasTimers { get { lock (_lock) return _timers.Count > 0; } }
 
 		/// <summary>Time until the next timer is due (zero if one is due now), null without timers.</summary>
 		public static TimeSpan? NextTimerDue
@@ -140,9 +139,7 @@ namespace Xamarin.Forms.Internals
 		/// <summary>Device.OpenUri: calls this handler when set, else records the URI in OpenedUris.</summary>
 		public static Action<Uri> OpenUriHandler { get; set; }
 
-		public static IReadOnlyList<Uri> OpenedUris { get { lock (_lock) return _opened.ToList(); } }
 
-		public static void ClearOpenedUris() { lock (_lock) _opened.Clear(); }
 
 		internal static void OpenUri(Uri uri)
 		{
@@ -206,7 +203,6 @@ namespace Xamarin.Forms.Internals
 
 		internal Task<bool> AlertTask => _alert.Task;
 		internal Task<string> SheetTask => _sheet.Task;
-		public bool IsAnswered => IsActionSheet ? _sheet.Task.IsCompleted : _alert.Task.IsCompleted;
 
 		/// <summary>Presses a button: an alert completes with true for accept; a sheet completes with the button's text. Removes it from DeviceHost.Alerts.</summary>
 		public void Answer(int buttonIndex)
@@ -235,7 +231,6 @@ namespace Xamarin.Forms.Internals
 		public PreserveAttribute(bool allMembers, bool conditional) { AllMembers = allMembers; Conditional = conditional; }
 	}
 
-	public interface IRegisterable { }
 
 	/// <summary>Finds renderers exported with [assembly: ExportRenderer(typeof(View), typeof(Renderer))].</summary>
 	public static class Registrar

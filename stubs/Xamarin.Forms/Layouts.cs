@@ -46,9 +46,6 @@ namespace Xamarin.Forms
 			if (newContent != null) InternalChildren.Add(newContent);
 		}
 
-		protected void UpdateChildrenLayout() => ForceLayout();
-		protected virtual void InvalidateLayout() { }
-		protected virtual void OnChildMeasureInvalidated() { }
 
 		/// <summary>Moves a child to the top of the z-order (the end of the children).</summary>
 		public void RaiseChild(View view)
@@ -79,7 +76,6 @@ namespace Xamarin.Forms
 		readonly ElementCollection<T> _children;
 		protected Layout() { _children = new ElementCollection<T>(InternalChildren); }
 		public new IList<T> Children => _children;
-		internal ElementCollection<T> ChildCollection => _children;
 		protected virtual void OnAdded(T view) { }
 		protected virtual void OnRemoved(T view) { }
 		protected override void OnChildAdded(Element child) { base.OnChildAdded(child); if (child is T t) OnAdded(t); }
@@ -218,8 +214,6 @@ namespace Xamarin.Forms
 			var f = expression.Compile();
 			return new Constraint { Measure = p => f() };
 		}
-		public static Constraint RelativeToParent(Func<RelativeLayout, double> measure) => new Constraint { Measure = measure };
-		public static Constraint RelativeToView(View view, Func<RelativeLayout, View, double> measure) => new Constraint { Measure = p => measure(p, view) };
 
 		internal bool TryCompute(RelativeLayout parent, out double value)
 		{
@@ -314,9 +308,7 @@ namespace Xamarin.Forms
 		public AbsoluteLayout() { _children = new AbsoluteElementCollection(InternalChildren); }
 		public new IAbsoluteList<View> Children => _children;
 
-		public static AbsoluteLayoutFlags GetLayoutFlags(BindableObject bindable) => (AbsoluteLayoutFlags)bindable.GetValue(LayoutFlagsProperty);
 		public static void SetLayoutFlags(BindableObject bindable, AbsoluteLayoutFlags flags) => bindable.SetValue(LayoutFlagsProperty, flags);
-		public static Rectangle GetLayoutBounds(BindableObject bindable) => (Rectangle)bindable.GetValue(LayoutBoundsProperty);
 		public static void SetLayoutBounds(BindableObject bindable, Rectangle bounds) => bindable.SetValue(LayoutBoundsProperty, bounds);
 
 		public interface IAbsoluteList<T> : IList<T> where T : View
@@ -343,19 +335,6 @@ namespace Xamarin.Forms
 			propertyChanged: (b, o, n) => ((Layout)b).ReplaceContent((View)o, (View)n));
 		public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
 		protected override void LayoutChildren(double x, double y, double width, double height) { }
-	}
-
-	public class Frame : ContentView
-	{
-		public static readonly BindableProperty BorderColorProperty = BindableProperty.Create("BorderColor", typeof(Color), typeof(Frame), Color.Default);
-		public static readonly BindableProperty HasShadowProperty = BindableProperty.Create("HasShadow", typeof(bool), typeof(Frame), true);
-		public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create("CornerRadius", typeof(float), typeof(Frame), -1f);
-		public Frame() { Padding = new Thickness(20); }
-		public Color BorderColor { get => (Color)GetValue(BorderColorProperty); set => SetValue(BorderColorProperty, value); }
-		[Obsolete("OutlineColor is obsolete as of version 3.0.0. Please use BorderColor instead.")]
-		public Color OutlineColor { get => BorderColor; set => BorderColor = value; }
-		public bool HasShadow { get => (bool)GetValue(HasShadowProperty); set => SetValue(HasShadowProperty, value); }
-		public float CornerRadius { get => (float)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
 	}
 
 	public class ScrolledEventArgs : EventArgs

@@ -22,9 +22,6 @@ namespace Xamarin.Forms
 
 	public class Page : VisualElement
 	{
-		public const string BusySetSignalName = "Xamarin.BusySet";
-		public const string AlertSignalName = "Xamarin.SendAlert";
-		public const string ActionSheetSignalName = "Xamarin.ShowActionSheet";
 
 		public static readonly BindableProperty TitleProperty = BindableProperty.Create("Title", typeof(string), typeof(Page), null);
 		public static readonly BindableProperty IconProperty = BindableProperty.Create("Icon", typeof(FileImageSource), typeof(Page), null);
@@ -33,7 +30,6 @@ namespace Xamarin.Forms
 		public static readonly BindableProperty PaddingProperty = BindableProperty.Create("Padding", typeof(Thickness), typeof(Page), default(Thickness));
 
 		internal readonly ObservableCollection<Element> InternalChildren;
-		readonly ObservableCollection<ToolbarItem> _toolbarItems = new ObservableCollection<ToolbarItem>();
 
 		/// <summary>True between SendAppearing and SendDisappearing (the page is on screen).</summary>
 		public bool HasAppeared { get; private set; }
@@ -41,11 +37,6 @@ namespace Xamarin.Forms
 		public Page()
 		{
 			InternalChildren = new ChildList(this);
-			_toolbarItems.CollectionChanged += (s, e) =>
-			{
-				if (e.OldItems != null) foreach (ToolbarItem t in e.OldItems) t.Parent = null;
-				if (e.NewItems != null) foreach (ToolbarItem t in e.NewItems) t.Parent = this;
-			};
 		}
 
 		public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
@@ -53,7 +44,6 @@ namespace Xamarin.Forms
 		public string BackgroundImage { get => (string)GetValue(BackgroundImageProperty); set => SetValue(BackgroundImageProperty, value); }
 		public bool IsBusy { get => (bool)GetValue(IsBusyProperty); set => SetValue(IsBusyProperty, value); }
 		public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
-		public IList<ToolbarItem> ToolbarItems => _toolbarItems;
 
 		internal override IEnumerable<Element> ChildrenInternal => InternalChildren;
 
@@ -141,10 +131,7 @@ namespace Xamarin.Forms
 
 	public class NavigationPage : Page, IPageContainer<Page>
 	{
-		public static readonly BindableProperty BackButtonTitleProperty = BindableProperty.CreateAttached("BackButtonTitle", typeof(string), typeof(Page), null);
 		public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(Page), true);
-		public static readonly BindableProperty HasBackButtonProperty = BindableProperty.CreateAttached("HasBackButton", typeof(bool), typeof(NavigationPage), true);
-		public static readonly BindableProperty TitleIconProperty = BindableProperty.CreateAttached("TitleIcon", typeof(FileImageSource), typeof(NavigationPage), null);
 		public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create("BarBackgroundColor", typeof(Color), typeof(NavigationPage), Color.Default);
 		public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create("BarTextColor", typeof(Color), typeof(NavigationPage), Color.Default);
 		static readonly BindablePropertyKey CurrentPagePropertyKey = BindableProperty.CreateReadOnly("CurrentPage", typeof(Page), typeof(NavigationPage), null);
@@ -168,14 +155,7 @@ namespace Xamarin.Forms
 		public event EventHandler<NavigationEventArgs> Popped;
 		public event EventHandler<NavigationEventArgs> PoppedToRoot;
 
-		public static string GetBackButtonTitle(BindableObject page) => (string)page.GetValue(BackButtonTitleProperty);
-		public static void SetBackButtonTitle(BindableObject page, string value) => page.SetValue(BackButtonTitleProperty, value);
-		public static bool GetHasNavigationBar(BindableObject page) => (bool)page.GetValue(HasNavigationBarProperty);
 		public static void SetHasNavigationBar(BindableObject page, bool value) => page.SetValue(HasNavigationBarProperty, value);
-		public static bool GetHasBackButton(Page page) => (bool)page.GetValue(HasBackButtonProperty);
-		public static void SetHasBackButton(Page page, bool value) => page.SetValue(HasBackButtonProperty, value);
-		public static FileImageSource GetTitleIcon(BindableObject bindable) => (FileImageSource)bindable.GetValue(TitleIconProperty);
-		public static void SetTitleIcon(BindableObject bindable, FileImageSource value) => bindable.SetValue(TitleIconProperty, value);
 
 		void PushPage(Page page)
 		{
@@ -291,7 +271,6 @@ namespace Xamarin.Forms
 		}
 
 		public event EventHandler CurrentPageChanged;
-		public event NotifyCollectionChangedEventHandler PagesChanged;
 
 		protected virtual void OnCurrentPageChanged() => CurrentPageChanged?.Invoke(this, EventArgs.Empty);
 
@@ -366,7 +345,6 @@ namespace Xamarin.Forms
 		internal void RaiseModalPushed(Page page) => ModalPushed?.Invoke(this, new ModalPushedEventArgs(page));
 		internal void RaiseModalPopped(Page page) => ModalPopped?.Invoke(this, new ModalPoppedEventArgs(page));
 
-		public Task SavePropertiesAsync() => Task.CompletedTask;
 
 		protected virtual void OnStart() { }
 		protected virtual void OnSleep() { }

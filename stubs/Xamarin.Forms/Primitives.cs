@@ -25,13 +25,11 @@ namespace Xamarin.Forms
 
 		public static Color Default => default(Color);
 		public bool IsDefault => !_set;
-		public static Color Accent { get; set; } = FromRgb(0x33, 0xb5, 0xe5);
 
 		public static Color FromRgb(int r, int g, int b) => FromRgba(r, g, b, 255);
 		public static Color FromRgba(int r, int g, int b, int a) => new Color(r / 255d, g / 255d, b / 255d, a / 255d);
 		public static Color FromRgb(double r, double g, double b) => new Color(r, g, b, 1);
 		public static Color FromRgba(double r, double g, double b, double a) => new Color(r, g, b, a);
-		public static Color FromUint(uint argb) => FromRgba((int)((argb >> 16) & 0xff), (int)((argb >> 8) & 0xff), (int)(argb & 0xff), (int)(argb >> 24));
 
 		/// <summary>"#RGB", "#ARGB", "#RRGGBB", "#AARRGGBB", with or without '#'; anything else gives Color.Default.</summary>
 		public static Color FromHex(string hex)
@@ -51,18 +49,6 @@ namespace Xamarin.Forms
 			}
 		}
 
-		public static Color FromHsla(double h, double s, double l, double a = 1)
-		{
-			double r = l, g = l, b = l;
-			if (s != 0)
-			{
-				double q = l < .5 ? l * (1 + s) : l + s - l * s, p = 2 * l - q;
-				double F(double t) { if (t < 0) t += 1; if (t > 1) t -= 1; return t < 1 / 6d ? p + (q - p) * 6 * t : t < .5 ? q : t < 2 / 3d ? p + (q - p) * (2 / 3d - t) * 6 : p; }
-				r = F(h + 1 / 3d); g = F(h); b = F(h - 1 / 3d);
-			}
-			return new Color(r, g, b, a);
-		}
-
 		void ToHsl(out double h, out double s, out double l)
 		{
 			double max = Math.Max(R, Math.Max(G, B)), min = Math.Min(R, Math.Min(G, B));
@@ -79,24 +65,8 @@ namespace Xamarin.Forms
 		public double Hue { get { ToHsl(out var h, out _, out _); return h; } }
 		public double Saturation { get { ToHsl(out _, out var s, out _); return s; } }
 		public double Luminosity { get { ToHsl(out _, out _, out var l); return l; } }
-		public Color WithHue(double hue) => FromHsla(hue, Saturation, Luminosity, A);
-		public Color WithSaturation(double saturation) => FromHsla(Hue, saturation, Luminosity, A);
-		public Color WithLuminosity(double luminosity) => FromHsla(Hue, Saturation, luminosity, A);
-		public Color AddLuminosity(double delta) => FromHsla(Hue, Saturation, Luminosity + delta, A);
-		public Color MultiplyAlpha(double alpha) => new Color(R, G, B, A * alpha);
 
 		public string ToHex() => IsDefault ? null : $"#{(int)Math.Round(A * 255):X2}{(int)Math.Round(R * 255):X2}{(int)Math.Round(G * 255):X2}{(int)Math.Round(B * 255):X2}";
-
-		/// <summary>The name of the named colour equal to this one (e.g. "White"), else null.</summary>
-		internal string Name
-		{
-			get
-			{
-				var me = this;
-				return typeof(Color).GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.FieldType == typeof(Color))
-					.FirstOrDefault(f => ((Color)f.GetValue(null)).Equals(me))?.Name;
-			}
-		}
 
 		public bool Equals(Color other) => _set == other._set && R == other.R && G == other.G && B == other.B && A == other.A;
 		public override bool Equals(object obj) => obj is Color c && Equals(c);
@@ -106,43 +76,11 @@ namespace Xamarin.Forms
 		public override string ToString() => IsDefault ? "[Color: Default]" : string.Format(CultureInfo.InvariantCulture, "[Color: A={0}, R={1}, G={2}, B={3}, Hue={4}, Saturation={5}, Luminosity={6}]", A, R, G, B, Hue, Saturation, Luminosity);
 
 		public static readonly Color Transparent = FromRgba(255, 255, 255, 0);
-		public static readonly Color AliceBlue = FromRgb(240, 248, 255);
-		public static readonly Color Aqua = FromRgb(0, 255, 255);
-		public static readonly Color Beige = FromRgb(245, 245, 220);
 		public static readonly Color Black = FromRgb(0, 0, 0);
-		public static readonly Color Blue = FromRgb(0, 0, 255);
-		public static readonly Color Brown = FromRgb(165, 42, 42);
-		public static readonly Color Chocolate = FromRgb(210, 105, 30);
-		public static readonly Color Coral = FromRgb(255, 127, 80);
-		public static readonly Color Crimson = FromRgb(220, 20, 60);
-		public static readonly Color Cyan = FromRgb(0, 255, 255);
-		public static readonly Color DarkBlue = FromRgb(0, 0, 139);
-		public static readonly Color DarkGray = FromRgb(169, 169, 169);
-		public static readonly Color DarkGreen = FromRgb(0, 100, 0);
-		public static readonly Color DarkRed = FromRgb(139, 0, 0);
-		public static readonly Color Fuchsia = FromRgb(255, 0, 255);
-		public static readonly Color Gold = FromRgb(255, 215, 0);
 		public static readonly Color Gray = FromRgb(128, 128, 128);
-		public static readonly Color Green = FromRgb(0, 128, 0);
-		public static readonly Color Ivory = FromRgb(255, 255, 240);
-		public static readonly Color LightBlue = FromRgb(173, 216, 230);
-		public static readonly Color LightGray = FromRgb(211, 211, 211);
-		public static readonly Color LightGreen = FromRgb(144, 238, 144);
-		public static readonly Color Lime = FromRgb(0, 255, 0);
-		public static readonly Color Magenta = FromRgb(255, 0, 255);
-		public static readonly Color Maroon = FromRgb(128, 0, 0);
-		public static readonly Color Navy = FromRgb(0, 0, 128);
-		public static readonly Color Olive = FromRgb(128, 128, 0);
-		public static readonly Color Orange = FromRgb(255, 165, 0);
-		public static readonly Color Pink = FromRgb(255, 192, 203);
-		public static readonly Color Purple = FromRgb(128, 0, 128);
 		public static readonly Color Red = FromRgb(255, 0, 0);
 		public static readonly Color Silver = FromRgb(192, 192, 192);
-		public static readonly Color SkyBlue = FromRgb(135, 206, 235);
-		public static readonly Color Teal = FromRgb(0, 128, 128);
-		public static readonly Color WhiteSmoke = FromRgb(245, 245, 245);
 		public static readonly Color White = FromRgb(255, 255, 255);
-		public static readonly Color Yellow = FromRgb(255, 255, 0);
 	}
 
 	public struct Thickness : IEquatable<Thickness>
@@ -195,7 +133,6 @@ namespace Xamarin.Forms
 		public static readonly LayoutOptions End = new LayoutOptions(LayoutAlignment.End, false);
 		public static readonly LayoutOptions Fill = new LayoutOptions(LayoutAlignment.Fill, false);
 		public static readonly LayoutOptions StartAndExpand = new LayoutOptions(LayoutAlignment.Start, true);
-		public static readonly LayoutOptions CenterAndExpand = new LayoutOptions(LayoutAlignment.Center, true);
 		public static readonly LayoutOptions EndAndExpand = new LayoutOptions(LayoutAlignment.End, true);
 		public static readonly LayoutOptions FillAndExpand = new LayoutOptions(LayoutAlignment.Fill, true);
 		public bool Equals(LayoutOptions o) => Alignment == o.Alignment && Expands == o.Expands;
@@ -218,9 +155,6 @@ namespace Xamarin.Forms
 		}
 		public double Value { get; }
 		public GridUnitType GridUnitType { get; }
-		public bool IsAbsolute => GridUnitType == GridUnitType.Absolute;
-		public bool IsAuto => GridUnitType == GridUnitType.Auto;
-		public bool IsStar => GridUnitType == GridUnitType.Star;
 		public static implicit operator GridLength(double absoluteValue) => new GridLength(absoluteValue);
 		public bool Equals(GridLength o) => Value == o.Value && GridUnitType == o.GridUnitType;
 		public override bool Equals(object obj) => obj is GridLength g && Equals(g);
@@ -234,7 +168,6 @@ namespace Xamarin.Forms
 		public Size(double width, double height) { Width = width; Height = height; }
 		public double Width { get; set; }
 		public double Height { get; set; }
-		public bool IsZero => Width == 0 && Height == 0;
 		public bool Equals(Size o) => Width == o.Width && Height == o.Height;
 		public override bool Equals(object obj) => obj is Size s && Equals(s);
 		public override int GetHashCode() => (Width, Height).GetHashCode();
@@ -288,12 +221,8 @@ namespace Xamarin.Forms
 	public enum ScrollOrientation { Vertical, Horizontal, Both }
 	public enum ScrollToPosition { MakeVisible, Start, Center, End }
 	public enum SeparatorVisibility { Default, None }
-	public enum ListViewCachingStrategy { RetainElement = 0, RecycleElement = 1, RecycleElementAndDataTemplate = 3 }
-	public enum TableIntent { Menu, Settings, Form, Data }
-	public enum ToolbarItemOrder { Default, Primary, Secondary }
 	public enum EditorAutoSizeOption { Disabled, TextChanges }
 	[Flags] public enum AbsoluteLayoutFlags { None = 0, XProportional = 1, YProportional = 2, WidthProportional = 4, HeightProportional = 8, PositionProportional = 3, SizeProportional = 12, All = ~0 }
-	[Flags] public enum KeyboardFlags { CapitalizeSentence = 1, Spellcheck = 2, Suggestions = 4, All = ~0 }
 
 	public class Keyboard
 	{
@@ -307,7 +236,6 @@ namespace Xamarin.Forms
 		public static Keyboard Telephone { get; } = new Keyboard("Telephone");
 		public static Keyboard Text { get; } = new Keyboard("Text");
 		public static Keyboard Url { get; } = new Keyboard("Url");
-		public static Keyboard Create(KeyboardFlags flags) => new Keyboard("Custom:" + flags);
 		public override string ToString() => _name;
 	}
 
@@ -320,26 +248,12 @@ namespace Xamarin.Forms
 		public static Font Default => default(Font);
 		public static Font SystemFontOfSize(double size) => new Font { FontSize = size };
 		public static Font SystemFontOfSize(NamedSize size) => new Font { NamedSize = size, FontSize = Device.GetNamedSize(size, typeof(Label)) };
-		public static Font OfSize(string name, double size) => new Font { FontFamily = name, FontSize = size };
-		public Font WithAttributes(FontAttributes fontAttributes) { var f = this; f.FontAttributes = fontAttributes; return f; }
 	}
 
 	public class Easing
 	{
 		readonly Func<double, double> _easingFunc;
 		public Easing(Func<double, double> easingFunc) { _easingFunc = easingFunc ?? throw new ArgumentNullException(nameof(easingFunc)); }
-		public double Ease(double v) => _easingFunc(v);
 		public static implicit operator Easing(Func<double, double> func) => new Easing(func);
-		public static readonly Easing Linear = new Easing(x => x);
-		public static readonly Easing SinOut = new Easing(x => Math.Sin(x * Math.PI * .5));
-		public static readonly Easing SinIn = new Easing(x => 1 - Math.Cos(x * Math.PI * .5));
-		public static readonly Easing SinInOut = new Easing(x => -Math.Cos(Math.PI * x) / 2 + .5);
-		public static readonly Easing CubicIn = new Easing(x => x * x * x);
-		public static readonly Easing CubicOut = new Easing(x => Math.Pow(x - 1, 3) + 1);
-		public static readonly Easing CubicInOut = new Easing(x => x < .5 ? Math.Pow(x * 2, 3) / 2 : (Math.Pow((x - 1) * 2, 3) + 2) / 2);
-		public static readonly Easing BounceOut = new Easing(x => x);
-		public static readonly Easing BounceIn = new Easing(x => x);
-		public static readonly Easing SpringIn = new Easing(x => x * x * (2.7 * x - 1.7));
-		public static readonly Easing SpringOut = new Easing(x => (x - 1) * (x - 1) * (2.7 * (x - 1) + 1.7) + 1);
 	}
 }

@@ -136,8 +136,6 @@ namespace Xamarin.Forms
 		public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
 
 		public event EventHandler Clicked;
-		public event EventHandler Pressed;
-		public event EventHandler Released;
 
 		/// <summary>Controller: a tap. Raises Clicked and runs Command(CommandParameter) when it can execute.</summary>
 		public void SendClicked()
@@ -147,8 +145,6 @@ namespace Xamarin.Forms
 			Clicked?.Invoke(this, EventArgs.Empty);
 		}
 
-		public void SendPressed() => Pressed?.Invoke(this, EventArgs.Empty);
-		public void SendReleased() => Released?.Invoke(this, EventArgs.Empty);
 	}
 
 	public class Image : View
@@ -165,7 +161,6 @@ namespace Xamarin.Forms
 
 	public abstract class ImageSource : Element
 	{
-		public bool IsEmpty => this is FileImageSource f ? string.IsNullOrEmpty(f.File) : this is UriImageSource u ? u.Uri == null : this is StreamImageSource s && s.Stream == null;
 		public static ImageSource FromFile(string file) => new FileImageSource { File = file };
 		public static ImageSource FromUri(Uri uri)
 		{
@@ -173,10 +168,6 @@ namespace Xamarin.Forms
 			return new UriImageSource { Uri = uri };
 		}
 		public static ImageSource FromStream(Func<System.IO.Stream> stream) => new StreamImageSource { Stream = token => Task.Run(stream, token) };
-		public static ImageSource FromResource(string resource, Type resolvingType = null) => new StreamImageSource
-		{
-			Stream = token => Task.FromResult((resolvingType ?? typeof(ImageSource)).Assembly.GetManifestResourceStream(resource))
-		};
 		public static implicit operator ImageSource(string source)
 			=> source == null ? null : Uri.TryCreate(source, UriKind.Absolute, out var uri) && uri.Scheme != "file" ? FromUri(uri) : FromFile(source);
 		public static implicit operator ImageSource(Uri uri)
@@ -201,8 +192,6 @@ namespace Xamarin.Forms
 	{
 		public static readonly BindableProperty UriProperty = BindableProperty.Create("Uri", typeof(Uri), typeof(UriImageSource), null);
 		public Uri Uri { get => (Uri)GetValue(UriProperty); set => SetValue(UriProperty, value); }
-		public bool CachingEnabled { get; set; } = true;
-		public TimeSpan CacheValidity { get; set; } = TimeSpan.FromDays(1);
 		public override string ToString() => $"Uri: {Uri}";
 	}
 
@@ -406,30 +395,12 @@ namespace Xamarin.Forms
 		public event EventHandler<ToggledEventArgs> Toggled;
 	}
 
-	public class BoxView : View
-	{
-		public static readonly BindableProperty ColorProperty = BindableProperty.Create("Color", typeof(Color), typeof(BoxView), Color.Default);
-		public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create("CornerRadius", typeof(CornerRadius), typeof(BoxView), default(CornerRadius));
-		public Color Color { get => (Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
-		public CornerRadius CornerRadius { get => (CornerRadius)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
-	}
-
 	public class ActivityIndicator : View
 	{
 		public static readonly BindableProperty IsRunningProperty = BindableProperty.Create("IsRunning", typeof(bool), typeof(ActivityIndicator), false);
 		public static readonly BindableProperty ColorProperty = BindableProperty.Create("Color", typeof(Color), typeof(ActivityIndicator), Color.Default);
 		public bool IsRunning { get => (bool)GetValue(IsRunningProperty); set => SetValue(IsRunningProperty, value); }
 		public Color Color { get => (Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
-	}
-
-	public class ProgressBar : View
-	{
-		public static readonly BindableProperty ProgressProperty = BindableProperty.Create("Progress", typeof(double), typeof(ProgressBar), 0d,
-			coerceValue: (b, v) => Math.Min(1, Math.Max(0, (double)v)));
-		public static readonly BindableProperty ProgressColorProperty = BindableProperty.Create("ProgressColor", typeof(Color), typeof(ProgressBar), Color.Default);
-		public double Progress { get => (double)GetValue(ProgressProperty); set => SetValue(ProgressProperty, value); }
-		public Color ProgressColor { get => (Color)GetValue(ProgressColorProperty); set => SetValue(ProgressColorProperty, value); }
-		public Task<bool> ProgressTo(double value, uint length, Easing easing) { Progress = value; return Task.FromResult(false); }
 	}
 
 	public abstract class WebViewSource : BindableObject
@@ -442,14 +413,6 @@ namespace Xamarin.Forms
 	{
 		public static readonly BindableProperty UrlProperty = BindableProperty.Create("Url", typeof(string), typeof(UrlWebViewSource), null);
 		public string Url { get => (string)GetValue(UrlProperty); set => SetValue(UrlProperty, value); }
-	}
-
-	public class HtmlWebViewSource : WebViewSource
-	{
-		public static readonly BindableProperty HtmlProperty = BindableProperty.Create("Html", typeof(string), typeof(HtmlWebViewSource), null);
-		public static readonly BindableProperty BaseUrlProperty = BindableProperty.Create("BaseUrl", typeof(string), typeof(HtmlWebViewSource), null);
-		public string Html { get => (string)GetValue(HtmlProperty); set => SetValue(HtmlProperty, value); }
-		public string BaseUrl { get => (string)GetValue(BaseUrlProperty); set => SetValue(BaseUrlProperty, value); }
 	}
 
 	public enum WebNavigationEvent { Back = 1, Forward = 2, NewPage = 3, Refresh = 4 }
@@ -480,17 +443,12 @@ namespace Xamarin.Forms
 		public static readonly BindableProperty SourceProperty = BindableProperty.Create("Source", typeof(WebViewSource), typeof(WebView), null);
 		static readonly BindablePropertyKey CanGoBackPropertyKey = BindableProperty.CreateReadOnly("CanGoBack", typeof(bool), typeof(WebView), false);
 		public static readonly BindableProperty CanGoBackProperty = CanGoBackPropertyKey.BindableProperty;
-		readonly List<WebViewSource> _history = new List<WebViewSource>();
 
 		public WebViewSource Source { get => (WebViewSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
 		public bool CanGoBack => (bool)GetValue(CanGoBackProperty);
 		public event EventHandler<WebNavigatingEventArgs> Navigating;
 		public event EventHandler<WebNavigatedEventArgs> Navigated;
 
-		public void GoBack() { }
-		public void GoForward() { }
-		public void Eval(string script) { }
-		public Task<string> EvaluateJavaScriptAsync(string script) => Task.FromResult<string>(null);
 
 		/// <summary>Controller: the page loaded a URL (raises Navigating, then Navigated unless cancelled).</summary>
 		public bool SendNavigating(string url)
@@ -556,6 +514,5 @@ namespace Xamarin.Forms
 		public bool CanExecute(object parameter) => _canExecute == null || _canExecute(parameter);
 		public void Execute(object parameter) => _execute(parameter);
 		public event EventHandler CanExecuteChanged;
-		public void ChangeCanExecute() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
 	}
 }
