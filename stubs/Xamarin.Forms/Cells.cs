@@ -18,17 +18,14 @@ namespace Xamarin.Forms
 		public double Height { get => _height; set { if (_height == value) return; OnPropertyChanging(); _height = value; OnPropertyChanged(); } }
 
 		public event EventHandler Appearing;
-		public event EventHandler Disappearing;
 		public event EventHandler Tapped;
 
 		protected virtual void OnAppearing() => Appearing?.Invoke(this, EventArgs.Empty);
-		protected virtual void OnDisappearing() => Disappearing?.Invoke(this, EventArgs.Empty);
 		protected virtual void OnTapped() => Tapped?.Invoke(this, EventArgs.Empty);
 
 		/// <summary>Controller: the row was tapped (raises Tapped).</summary>
 		public void SendTapped() => OnTapped();
 		public void SendAppearing() => OnAppearing();
-		public void SendDisappearing() => OnDisappearing();
 	}
 
 	[ContentProperty("View")]
@@ -54,33 +51,7 @@ namespace Xamarin.Forms
 	public class TextCell : Cell
 	{
 		public static readonly BindableProperty TextProperty = BindableProperty.Create("Text", typeof(string), typeof(TextCell), null);
-		public static readonly BindableProperty DetailProperty = BindableProperty.Create("Detail", typeof(string), typeof(TextCell), null);
-		public static readonly BindableProperty TextColorProperty = BindableProperty.Create("TextColor", typeof(Color), typeof(TextCell), Color.Default);
-		public static readonly BindableProperty DetailColorProperty = BindableProperty.Create("DetailColor", typeof(Color), typeof(TextCell), Color.Default);
-		public static readonly BindableProperty CommandProperty = BindableProperty.Create("Command", typeof(ICommand), typeof(TextCell), null);
-		public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create("CommandParameter", typeof(object), typeof(TextCell), null);
 		public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
-		public string Detail { get => (string)GetValue(DetailProperty); set => SetValue(DetailProperty, value); }
-		public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
-		public Color DetailColor { get => (Color)GetValue(DetailColorProperty); set => SetValue(DetailColorProperty, value); }
-		public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
-		public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-		protected override void OnTapped()
-		{
-			base.OnTapped();
-			var cmd = Command;
-			if (cmd != null && cmd.CanExecute(CommandParameter)) cmd.Execute(CommandParameter);
-		}
-	}
-
-	public class SwitchCell : Cell
-	{
-		public static readonly BindableProperty OnProperty = BindableProperty.Create("On", typeof(bool), typeof(SwitchCell), false, BindingMode.TwoWay,
-			propertyChanged: (b, o, n) => ((SwitchCell)b).OnChanged?.Invoke(b, new ToggledEventArgs((bool)n)));
-		public static readonly BindableProperty TextProperty = BindableProperty.Create("Text", typeof(string), typeof(SwitchCell), null);
-		public bool On { get => (bool)GetValue(OnProperty); set => SetValue(OnProperty, value); }
-		public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
-		public event EventHandler<ToggledEventArgs> OnChanged;
 	}
 
 	public abstract class ElementTemplate
@@ -186,7 +157,6 @@ namespace Xamarin.Forms
 		public Color SeparatorColor { get => (Color)GetValue(SeparatorColorProperty); set => SetValue(SeparatorColorProperty, value); }
 
 		public event EventHandler<ItemVisibilityEventArgs> ItemAppearing;
-		public event EventHandler<ItemVisibilityEventArgs> ItemDisappearing;
 		public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
 		public event EventHandler<ItemTappedEventArgs> ItemTapped;
 		public event EventHandler Refreshing;
@@ -279,12 +249,6 @@ namespace Xamarin.Forms
 		{
 			if (_cells.TryGetValue(item ?? NullKey, out var cell)) cell.SendAppearing();
 			ItemAppearing?.Invoke(this, new ItemVisibilityEventArgs(item));
-		}
-
-		public void SendItemDisappearing(object item)
-		{
-			if (_cells.TryGetValue(item ?? NullKey, out var cell)) cell.SendDisappearing();
-			ItemDisappearing?.Invoke(this, new ItemVisibilityEventArgs(item));
 		}
 
 		void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)

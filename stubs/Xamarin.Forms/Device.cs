@@ -8,7 +8,6 @@ using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms
 {
-	public enum TargetIdiom { Unsupported, Phone, Tablet, Desktop, TV, Watch }
 	[Obsolete] public enum TargetPlatform { Other, iOS, Android, WinPhone, Windows }
 
 	public static class Device
@@ -23,7 +22,6 @@ namespace Xamarin.Forms
 
 		/// <summary>Set by the platform (Forms.Init sets "Android").</summary>
 		public static string RuntimePlatform => DeviceHost.RuntimePlatform;
-		public static TargetIdiom Idiom { get; set; } = TargetIdiom.Phone;
 
 		[Obsolete("TargetPlatform is obsolete as of version 2.3.4. Please use RuntimePlatform instead.")]
 		public static TargetPlatform OS => RuntimePlatform == iOS ? TargetPlatform.iOS : RuntimePlatform == Android ? TargetPlatform.Android : TargetPlatform.Other;

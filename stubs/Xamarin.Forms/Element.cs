@@ -274,7 +274,6 @@ namespace Xamarin.Forms
 		public event EventHandler<FocusEventArgs> Focused;
 		public event EventHandler<FocusEventArgs> Unfocused;
 		public event EventHandler SizeChanged;
-		public event EventHandler ChildrenReordered;
 
 		void RequestChanged()
 		{
@@ -310,8 +309,6 @@ namespace Xamarin.Forms
 
 		protected virtual void OnSizeAllocated(double width, double height) { }
 
-
-		protected void OnChildrenReordered() => ChildrenReordered?.Invoke(this, EventArgs.Empty);
 
 		/// <summary>Focuses the element (the device shows an open picker / keyboard for a focused element).</summary>
 		public bool Focus()

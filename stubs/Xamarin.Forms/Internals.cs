@@ -26,13 +26,6 @@ namespace Xamarin.Forms.Internals
 		/// <summary>Raised when alerts change or an URI is opened.</summary>
 		public static event Action Changed;
 
-		/// <summary>Forgets queued actions, timers, alerts and opened URIs (for a fresh device in the same process).</summary>
-		public static void Reset()
-		{
-			lock (_lock) { _queue.Clear(); _timers.Clear(); _alerts.Clear(); _opened.Clear(); }
-			Changed?.Invoke();
-		}
-
 		public static void Post(Action action)
 		{
 			if (action == null) throw new ArgumentNullException(nameof(action));

@@ -45,24 +45,6 @@ namespace Xamarin.Forms
 			if (oldContent != null) InternalChildren.Remove(oldContent);
 			if (newContent != null) InternalChildren.Add(newContent);
 		}
-
-
-		/// <summary>Moves a child to the top of the z-order (the end of the children).</summary>
-		public void RaiseChild(View view)
-		{
-			int i = InternalChildren.IndexOf(view);
-			if (i < 0 || i == InternalChildren.Count - 1) return;
-			InternalChildren.Move(i, InternalChildren.Count - 1);
-			OnChildrenReordered();
-		}
-
-		public void LowerChild(View view)
-		{
-			int i = InternalChildren.IndexOf(view);
-			if (i <= 0) return;
-			InternalChildren.Move(i, 0);
-			OnChildrenReordered();
-		}
 	}
 
 	public interface IViewContainer<T> where T : VisualElement

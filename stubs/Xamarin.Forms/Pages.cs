@@ -283,14 +283,6 @@ namespace Xamarin.Forms
 
 	public class CarouselPage : MultiPage<ContentPage> { }
 
-	public class TabbedPage : MultiPage<Page>
-	{
-		public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create("BarBackgroundColor", typeof(Color), typeof(TabbedPage), Color.Default);
-		public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create("BarTextColor", typeof(Color), typeof(TabbedPage), Color.Default);
-		public Color BarBackgroundColor { get => (Color)GetValue(BarBackgroundColorProperty); set => SetValue(BarBackgroundColorProperty, value); }
-		public Color BarTextColor { get => (Color)GetValue(BarTextColorProperty); set => SetValue(BarTextColorProperty, value); }
-	}
-
 	public class Application : Element
 	{
 		static Application _current;

@@ -17,12 +17,6 @@ namespace Xamarin.Forms
 		public string OldTextValue { get; }
 	}
 
-	public class ToggledEventArgs : EventArgs
-	{
-		public ToggledEventArgs(bool value) { Value = value; }
-		public bool Value { get; }
-	}
-
 	[ContentProperty("Text")]
 	public class Span : Element
 	{
@@ -295,7 +289,6 @@ namespace Xamarin.Forms
 
 		readonly ObservableCollection<string> _items = new ObservableCollection<string>();
 		bool _resetting;
-		BindingBase _itemDisplayBinding;
 
 		public Picker()
 		{
@@ -312,27 +305,10 @@ namespace Xamarin.Forms
 		public IList ItemsSource { get => (IList)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
 		public int SelectedIndex { get => (int)GetValue(SelectedIndexProperty); set => SetValue(SelectedIndexProperty, value); }
 		public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
-		public BindingBase ItemDisplayBinding { get => _itemDisplayBinding; set { _itemDisplayBinding = value; ResetItems(); } }
 
 		public event EventHandler SelectedIndexChanged;
 
-		string Display(object item)
-		{
-			if (item == null) return null;
-			if (_itemDisplayBinding is Binding b && !string.IsNullOrEmpty(b.Path))
-			{
-				var holder = new DisplayHolder();
-				holder.SetBinding(DisplayHolder.ValueProperty, new Binding(b.Path, BindingMode.OneTime, b.Converter, b.ConverterParameter, b.StringFormat));
-				holder.BindingContext = item;
-				return holder.GetValue(DisplayHolder.ValueProperty) as string;
-			}
-			return item.ToString();
-		}
-
-		sealed class DisplayHolder : BindableObject
-		{
-			public static readonly BindableProperty ValueProperty = BindableProperty.Create("Value", typeof(string), typeof(DisplayHolder), null);
-		}
+		string Display(object item) => item?.ToString();
 
 		void OnItemsSourceChanged(IList oldValue, IList newValue)
 		{
@@ -382,81 +358,6 @@ namespace Xamarin.Forms
 		{
 			int i = item == null ? -1 : ItemsSource != null ? ItemsSource.IndexOf(item) : _items.IndexOf(item as string);
 			SelectedIndex = i;
-		}
-	}
-
-	public class Switch : View
-	{
-		public static readonly BindableProperty IsToggledProperty = BindableProperty.Create("IsToggled", typeof(bool), typeof(Switch), false, BindingMode.TwoWay,
-			propertyChanged: (b, o, n) => ((Switch)b).Toggled?.Invoke(b, new ToggledEventArgs((bool)n)));
-		public static readonly BindableProperty OnColorProperty = BindableProperty.Create("OnColor", typeof(Color), typeof(Switch), Color.Default);
-		public bool IsToggled { get => (bool)GetValue(IsToggledProperty); set => SetValue(IsToggledProperty, value); }
-		public Color OnColor { get => (Color)GetValue(OnColorProperty); set => SetValue(OnColorProperty, value); }
-		public event EventHandler<ToggledEventArgs> Toggled;
-	}
-
-	public class ActivityIndicator : View
-	{
-		public static readonly BindableProperty IsRunningProperty = BindableProperty.Create("IsRunning", typeof(bool), typeof(ActivityIndicator), false);
-		public static readonly BindableProperty ColorProperty = BindableProperty.Create("Color", typeof(Color), typeof(ActivityIndicator), Color.Default);
-		public bool IsRunning { get => (bool)GetValue(IsRunningProperty); set => SetValue(IsRunningProperty, value); }
-		public Color Color { get => (Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
-	}
-
-	public abstract class WebViewSource : BindableObject
-	{
-		public static implicit operator WebViewSource(Uri url) => new UrlWebViewSource { Url = url?.AbsoluteUri };
-		public static implicit operator WebViewSource(string url) => new UrlWebViewSource { Url = url };
-	}
-
-	public class UrlWebViewSource : WebViewSource
-	{
-		public static readonly BindableProperty UrlProperty = BindableProperty.Create("Url", typeof(string), typeof(UrlWebViewSource), null);
-		public string Url { get => (string)GetValue(UrlProperty); set => SetValue(UrlProperty, value); }
-	}
-
-	public enum WebNavigationEvent { Back = 1, Forward = 2, NewPage = 3, Refresh = 4 }
-	public enum WebNavigationResult { Success = 1, Cancel = 2, Timeout = 3, Failure = 4 }
-
-	public class WebNavigationEventArgs : EventArgs
-	{
-		protected WebNavigationEventArgs(WebNavigationEvent navigationEvent, WebViewSource source, string url) { NavigationEvent = navigationEvent; Source = source; Url = url; }
-		public WebNavigationEvent NavigationEvent { get; }
-		public WebViewSource Source { get; }
-		public string Url { get; }
-	}
-
-	public class WebNavigatingEventArgs : WebNavigationEventArgs
-	{
-		public WebNavigatingEventArgs(WebNavigationEvent navigationEvent, WebViewSource source, string url) : base(navigationEvent, source, url) { }
-		public bool Cancel { get; set; }
-	}
-
-	public class WebNavigatedEventArgs : WebNavigationEventArgs
-	{
-		public WebNavigatedEventArgs(WebNavigationEvent navigationEvent, WebViewSource source, string url, WebNavigationResult result) : base(navigationEvent, source, url) { Result = result; }
-		public WebNavigationResult Result { get; }
-	}
-
-	public class WebView : View
-	{
-		public static readonly BindableProperty SourceProperty = BindableProperty.Create("Source", typeof(WebViewSource), typeof(WebView), null);
-		static readonly BindablePropertyKey CanGoBackPropertyKey = BindableProperty.CreateReadOnly("CanGoBack", typeof(bool), typeof(WebView), false);
-		public static readonly BindableProperty CanGoBackProperty = CanGoBackPropertyKey.BindableProperty;
-
-		public WebViewSource Source { get => (WebViewSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
-		public bool CanGoBack => (bool)GetValue(CanGoBackProperty);
-		public event EventHandler<WebNavigatingEventArgs> Navigating;
-		public event EventHandler<WebNavigatedEventArgs> Navigated;
-
-
-		/// <summary>Controller: the page loaded a URL (raises Navigating, then Navigated unless cancelled).</summary>
-		public bool SendNavigating(string url)
-		{
-			var args = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, new UrlWebViewSource { Url = url }, url);
-			Navigating?.Invoke(this, args);
-			if (!args.Cancel) Navigated?.Invoke(this, new WebNavigatedEventArgs(WebNavigationEvent.NewPage, args.Source, url, WebNavigationResult.Success));
-			return !args.Cancel;
 		}
 	}
 

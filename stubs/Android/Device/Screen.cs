@@ -97,7 +97,7 @@ namespace PhoneDevice
             return string.Join("\n", lines.Select(l => l.ToString()));
         }
 
-        // The page that shows: into NavigationPage, CarouselPage and TabbedPage.
+        // The page that shows: into NavigationPage and CarouselPage.
         static Page Shown(Page page, List<string> names)
         {
             while (true)
@@ -112,11 +112,6 @@ namespace PhoneDevice
                 {
                     names.Add(name + $" {carousel.Children.IndexOf(carousel.CurrentPage) + 1}/{carousel.Children.Count}");
                     page = carousel.CurrentPage;
-                }
-                else if (page is TabbedPage tabs && tabs.CurrentPage != null)
-                {
-                    names.Add(name + $" {tabs.Children.IndexOf(tabs.CurrentPage) + 1}/{tabs.Children.Count}");
-                    page = tabs.CurrentPage;
                 }
                 else
                 {
@@ -165,8 +160,6 @@ namespace PhoneDevice
                 case Image image:
                     if (HasTap(image) || image.Source != null && rowTexts == null) Add("image", ImageName(image.Source), image);
                     break;
-                case Switch sw: Add("switch", sw.IsToggled ? "on" : "off", sw); break;
-                case ActivityIndicator busy: if (busy.IsRunning) Add("busy", "", busy); break;
                 case ListView list: List(list); break;
                 case TableView table: Table(table); break;
                 case ScrollView scroll:
@@ -239,9 +232,8 @@ namespace PhoneDevice
             depth++;
             switch (cell)
             {
-                case TextCell text: texts.Add(text.Text); texts.Add(text.Detail); break;
+                case TextCell text: texts.Add(text.Text); break;
                 case ViewCell view: Walk(view.View, texts); break;
-                case SwitchCell sw: texts.Add(sw.Text); texts.Add(sw.On ? "on" : "off"); break;
             }
             depth--;
             row.Text = string.Join(" | ", texts.Where(t => !string.IsNullOrEmpty(t)));
@@ -397,7 +389,7 @@ namespace PhoneDevice
             Page page = PopupNavigation.PopupStack.LastOrDefault() ?? (Page)Application.Current?.MainPage?.Navigation.ModalStack.LastOrDefault()
                 ?? Application.Current?.MainPage;
             while (page != null && !(page is CarouselPage))
-                page = page is NavigationPage nav ? nav.CurrentPage : page is TabbedPage tabs ? tabs.CurrentPage : null;
+                page = page is NavigationPage nav ? nav.CurrentPage : null;
             return page as CarouselPage;
         }
 
