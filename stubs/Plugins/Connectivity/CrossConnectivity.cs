@@ -7,11 +7,6 @@ namespace Plugin.Connectivity
     {
         static readonly ConnectivityImplementation current = new ConnectivityImplementation();
 
-        public static bool IsSupported
-        {
-            get { return true; }
-        }
-
         public static IConnectivity Current
         {
             get { return current; }

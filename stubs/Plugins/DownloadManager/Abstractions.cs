@@ -14,13 +14,11 @@ namespace Plugin.DownloadManager.Abstractions
         FAILED
     }
 
-    // PropertyChanged is raised for Status, StatusDetails, TotalBytesExpected and TotalBytesWritten.
+    // PropertyChanged is raised for Status, TotalBytesExpected and TotalBytesWritten.
     public interface IDownloadFile : INotifyPropertyChanged
     {
         string Url { get; }
         DownloadFileStatus Status { get; }
-        // Why it failed (the exception message), when Status is FAILED.
-        string StatusDetails { get; }
         // Bytes the server announced (Content-Length); 0 while unknown.
         float TotalBytesExpected { get; }
         float TotalBytesWritten { get; }
@@ -33,6 +31,5 @@ namespace Plugin.DownloadManager.Abstractions
 
         IDownloadFile CreateDownloadFile(string url);
         void Start(IDownloadFile file, bool mobileNetworkAllowed = true);
-        void Abort(IDownloadFile file);
     }
 }

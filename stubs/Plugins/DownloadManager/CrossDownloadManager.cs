@@ -14,11 +14,6 @@ namespace Plugin.DownloadManager
     {
         static readonly Lazy<IDownloadManager> current = new Lazy<IDownloadManager>(() => new DownloadManagerImplementation());
 
-        public static bool IsSupported
-        {
-            get { return true; }
-        }
-
         public static IDownloadManager Current
         {
             get { return current.Value; }
@@ -28,13 +23,11 @@ namespace Plugin.DownloadManager
     public class DownloadFileImplementation : IDownloadFile
     {
         DownloadFileStatus status = DownloadFileStatus.INITIALIZED;
-        string statusDetails;
         float totalBytesExpected;
         float totalBytesWritten;
 
         // Where Start wrote the file (PathNameForDownloadedFile's answer).
         internal string DestinationPathName;
-        internal CancellationTokenSource Cancellation;
         // PropertyChanged goes through the context Start was called on (the app's main thread), as the UI expects.
         internal SynchronizationContext Context;
 
@@ -49,12 +42,6 @@ namespace Plugin.DownloadManager
         {
             get { return status; }
             internal set { status = value; OnPropertyChanged(nameof(Status)); }
-        }
-
-        public string StatusDetails
-        {
-            get { return statusDetails; }
-            internal set { statusDetails = value; OnPropertyChanged(nameof(StatusDetails)); }
         }
 
         public float TotalBytesExpected
@@ -107,28 +94,16 @@ namespace Plugin.DownloadManager
             f.Context = SynchronizationContext.Current;
             f.DestinationPathName = PathNameForDownloadedFile?.Invoke(f)
                 ?? Path.Combine(Path.GetTempPath(), new Uri(f.Url).Segments.Last());
-            f.Cancellation = new CancellationTokenSource();
             f.Status = DownloadFileStatus.PENDING;
-            var token = f.Cancellation.Token;
-            Task.Run(() => Download(f, token));
+            Task.Run(() => Download(f));
         }
 
-        public void Abort(IDownloadFile file)
-        {
-            var f = file as DownloadFileImplementation;
-            if (f == null)
-                return;
-            f.Cancellation?.Cancel();
-            if (f.Status == DownloadFileStatus.INITIALIZED)
-                f.Status = DownloadFileStatus.CANCELED;
-        }
-
-        static async Task Download(DownloadFileImplementation f, CancellationToken token)
+        static async Task Download(DownloadFileImplementation f)
         {
             var path = f.DestinationPathName;
             try
             {
-                using (var response = await client.GetAsync(f.Url, HttpCompletionOption.ResponseHeadersRead, token))
+                using (var response = await client.GetAsync(f.Url, HttpCompletionOption.ResponseHeadersRead))
                 {
                     response.EnsureSuccessStatusCode();
                     var dir = Path.GetDirectoryName(path);
@@ -136,15 +111,15 @@ namespace Plugin.DownloadManager
                         Directory.CreateDirectory(dir);
                     f.TotalBytesExpected = response.Content.Headers.ContentLength ?? 0;
                     f.Status = DownloadFileStatus.RUNNING;
-                    using (var input = await response.Content.ReadAsStreamAsync(token))
+                    using (var input = await response.Content.ReadAsStreamAsync())
                     using (var output = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None))
                     {
                         var buffer = new byte[16 * 1024];
                         long written = 0, reported = 0;
                         int read;
-                        while ((read = await input.ReadAsync(buffer, 0, buffer.Length, token)) > 0)
+                        while ((read = await input.ReadAsync(buffer, 0, buffer.Length)) > 0)
                         {
-                            await output.WriteAsync(buffer, 0, read, token);
+                            await output.WriteAsync(buffer, 0, read);
                             written += read;
                             if (written - reported >= ReportStep)
                             {
@@ -158,15 +133,9 @@ namespace Plugin.DownloadManager
                 }
                 f.Status = DownloadFileStatus.COMPLETED;
             }
-            catch (OperationCanceledException) when (token.IsCancellationRequested)
+            catch (Exception)
             {
                 TryDelete(path);
-                f.Status = DownloadFileStatus.CANCELED;
-            }
-            catch (Exception e)
-            {
-                TryDelete(path);
-                f.StatusDetails = e.Message;
                 f.Status = DownloadFileStatus.FAILED;
             }
         }

@@ -20,9 +20,6 @@ namespace Rg.Plugins.Popup.Services
             get { lock (locker) return stack.ToArray(); }
         }
 
-        // Raised after a page is added to or removed from PopupStack.
-        public static event Action Changed;
-
         public static async Task PushAsync(PopupPage page, bool animate = true)
         {
             if (page == null)
@@ -36,7 +33,6 @@ namespace Rg.Plugins.Popup.Services
             animation?.Preparing(page.Content, page);
             lock (locker)
                 stack.Add(page);
-            Changed?.Invoke();
             page.SendAppearing();
             if (animation != null)
                 await animation.Appearing(page.Content, page);
@@ -70,7 +66,6 @@ namespace Rg.Plugins.Popup.Services
                     await animation.Disappearing(page.Content, page);
                 lock (locker)
                     stack.Remove(page);
-                Changed?.Invoke();
                 page.SendDisappearing();
                 animation?.Disposing(page.Content, page);
             }

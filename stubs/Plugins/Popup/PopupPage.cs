@@ -1,8 +1,5 @@
 // Stand-in for Rg.Plugins.Popup: PopupPage, a page shown over the current page by PopupNavigation.
-using System;
-using System.Threading.Tasks;
 using Rg.Plugins.Popup.Interfaces.Animations;
-using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace Rg.Plugins.Popup.Pages
@@ -25,16 +22,6 @@ namespace Rg.Plugins.Popup.Pages
         protected virtual bool OnBackgroundClicked()
         {
             return CloseWhenBackgroundIsClicked;
-        }
-
-        public event EventHandler BackgroundClicked;
-
-        // Called by the platform (here: the device) for a tap outside the popup's content.
-        public async Task SendBackgroundClick()
-        {
-            BackgroundClicked?.Invoke(this, EventArgs.Empty);
-            if (OnBackgroundClicked())
-                await PopupNavigation.RemovePageAsync(this);
         }
     }
 }
