@@ -54,7 +54,7 @@ namespace Android.App
 
         public virtual bool OnKeyUp(Keycode keyCode, KeyEvent e)
         {
-            if (keyCode != Keycode.Back || !e.IsTracking || e.IsCanceled) return false;
+            if (keyCode != Keycode.Back || !e.IsTracking) return false;
             OnBackPressed();
             return true;
         }

@@ -42,11 +42,9 @@ namespace Android.Content
 
         public string Action { get; }
         public Android.Net.Uri Data { get; set; }
-        public string Type { get; set; }
         public Type Component { get; }
-        public ActivityFlags Flags { get; set; }
-        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
-        public Intent SetType(string type) { Type = type; return this; }
+        public Intent AddFlags(ActivityFlags flags) => this;
+        public Intent SetType(string type) => this;
 
         readonly Dictionary<string, string> extras = new Dictionary<string, string>();
         public Intent PutExtra(string name, string value) { extras[name] = value; return this; }
@@ -70,7 +68,7 @@ namespace Android.Content.PM
     public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400 }
 
     [Flags]
-    public enum PackageInfoFlags { Activities = 1 }
+    public enum PackageInfoFlags { }
 
     public class PackageInfo
     {

@@ -6,7 +6,7 @@ namespace Android.OS
 {
     public class Bundle { }
 
-    public enum BuildVersionCodes { Kitkat = 19, O = 26 }
+    public enum BuildVersionCodes { O = 26 }
 
     public static class Build
     {

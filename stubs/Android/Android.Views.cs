@@ -27,11 +27,8 @@ namespace Android.Views
 
     public class KeyEvent
     {
-        public KeyEvent(KeyEventActions action, Keycode code) { Action = action; KeyCode = code; }
-        public KeyEventActions Action { get; }
-        public Keycode KeyCode { get; }
+        public KeyEvent(KeyEventActions action, Keycode code) { }
         public bool IsTracking { get; internal set; }
-        public bool IsCanceled { get; internal set; }
         public void StartTracking() => IsTracking = true;
     }
 

@@ -7,7 +7,7 @@ using PhoneDevice;
 
 namespace Android.Widget
 {
-    public enum ToastLength { Short = 0, Long = 1 }
+    public enum ToastLength { Short = 0 }
 
     public class Toast
     {
@@ -19,12 +19,7 @@ namespace Android.Widget
 
     public class TextView : View
     {
-        public class EditorActionEventArgs : EventArgs
-        {
-            public EditorActionEventArgs(bool handled, ImeAction actionId) { Handled = handled; ActionId = actionId; }
-            public bool Handled { get; set; }
-            public ImeAction ActionId { get; }
-        }
+        public class EditorActionEventArgs : EventArgs { }
 
         public interface IOnEditorActionListener
         {
@@ -49,9 +44,8 @@ namespace Android.Widget
         {
             if (editorAction != null)
             {
-                var args = new EditorActionEventArgs(true, actionCode);
-                editorAction(this, args);
-                return args.Handled;
+                editorAction(this, new EditorActionEventArgs());
+                return true;
             }
             return listener?.OnEditorAction(this, actionCode, null) ?? false;
         }

@@ -78,11 +78,6 @@ namespace Xamarin.Forms.Platform.Android
         public TElement NewElement { get; }
     }
 
-    public class VisualElementChangedEventArgs : ElementChangedEventArgs<VisualElement>
-    {
-        public VisualElementChangedEventArgs(VisualElement oldElement, VisualElement newElement) : base(oldElement, newElement) { }
-    }
-
     public interface IVisualElementRenderer
     {
         VisualElement Element { get; }
@@ -174,12 +169,8 @@ namespace Xamarin.Forms.Platform.Android
 
         public void SetElement(VisualElement element)
         {
-            var old = Element;
             Element = element;
-            OnElementChanged(new VisualElementChangedEventArgs(old, element));
         }
-
-        protected virtual void OnElementChanged(VisualElementChangedEventArgs e) { }
 
         public override bool OnTouchEvent(global::Android.Views.MotionEvent e)
         {

@@ -7,7 +7,6 @@ namespace Com.Readystatesoftware.Systembartint
     {
         public SystemBarTintManager(Activity activity) { }
         public bool StatusBarTintEnabled { get; set; }
-        public int StatusBarTintResource { get; private set; }
-        public void SetStatusBarTintResource(int res) => StatusBarTintResource = res;
+        public void SetStatusBarTintResource(int res) { }
     }
 }

@@ -30,11 +30,8 @@ namespace PhoneDevice
         public Assembly App { get; }
         public Manifest Manifest { get; }
         public bool Running => running;
-        public List<string> Toasts { get; } = new List<string>();
-        public List<string> Opened { get; } = new List<string>();
         public List<string> Crashes { get; } = new List<string>();
         public string Clipboard { get; private set; }
-        public IReadOnlyList<AlertRequest> Alerts => DeviceHost.Alerts;
         // "camera" or "album" while the app waits for a photo, else null.
         public string PhotoAsked => photo?.Kind;
         // The app is idle once nothing ran for this long and no HTTP request is in flight.
@@ -206,7 +203,7 @@ namespace PhoneDevice
 
         internal void Toast(string text)
         {
-            lock (news) { Toasts.Add(text); news.Add("toast: " + text); }
+            lock (news) news.Add("toast: " + text);
         }
 
         internal void Copy(string text)
@@ -223,7 +220,7 @@ namespace PhoneDevice
                 photo = new PhotoAsk { Caller = from as Activity, Code = requestCode, Kind = intent.Action == Intent.ActionPick ? "album" : "camera" };
             }
             else if (intent.Action == Intent.ActionView && intent.Data != null)
-                lock (news) { Opened.Add(intent.Data.ToString()); news.Add("opened: " + intent.Data); }
+                lock (news) news.Add("opened: " + intent.Data);
             else
                 throw new InvalidOperationException("No Activity found to handle Intent { act=" + intent.Action + " }");
         }
@@ -402,7 +399,6 @@ namespace PhoneDevice
     {
         public string Package { get; private set; }
         public string VersionName { get; private set; }
-        public int VersionCode { get; private set; }
 
         internal static Manifest Read(string dir)
         {
@@ -412,7 +408,6 @@ namespace PhoneDevice
             {
                 Package = (string)root.Attribute("package"),
                 VersionName = (string)root.Attribute(android + "versionName"),
-                VersionCode = (int?)root.Attribute(android + "versionCode") ?? 0,
             };
         }
     }
