@@ -582,13 +582,12 @@ public class Routes
             : !s.Data.Banks.Contains(bank) ? "不支持该银行"
             : !ValidRegion(province, city) ? "开户地区不正确"
             : null;
-        var record = new AuthRecord { AgentId = u.Id, RealName = name, IdentityNo = idNo, BankNo = bankNo, Success = reason == null, Reason = reason, Created = DateTime.Now };
+        var record = new AuthRecord { AgentId = u.Id, RealName = name, Success = reason == null, Reason = reason, Created = DateTime.Now };
         s.Data.AuthRecords.Add(record);
         if (reason != null) return Ok(20, "认证失败：" + reason);
         record.Cost = s.Settings.AuthFee;
         u.IsAuthenticate = true;
         u.RealName = name;
-        u.IdentityNo = idNo;
         if (u.BankCard.Status != 0 && u.BankCard.Status != 10)
             u.BankCard = new BankCard { CardNo = bankNo, UserName = name, BankName = bank, Province = province, City = city, Status = -10 };
         return Ok(10, "认证成功");

@@ -68,22 +68,16 @@ public static class ServerHost
 {
     public const string DefaultUrl = "http://127.0.0.1:5080/";
 
-    static readonly ConcurrentDictionary<string, string> lastCaptcha = new();
     static readonly ConcurrentDictionary<string, string> lastSms = new();
-    static volatile string lastCaptchaAny, lastSmsAny;
+    static volatile string lastCaptchaAny;
 
-    /// <summary>The code of the last captcha issued for a device Identify (what the person reads off the picture).</summary>
-    public static string LastCaptcha(string identify) => identify != null && lastCaptcha.TryGetValue(identify, out var c) ? c : null;
     /// <summary>The code of the last captcha issued for any device.</summary>
     public static string LastCaptcha() => lastCaptchaAny;
     /// <summary>The last SMS code sent to a phone number (what the person reads on the phone).</summary>
     public static string LastSms(string phone) => phone != null && lastSms.TryGetValue(phone, out var c) ? c : null;
-    /// <summary>The last SMS code sent to any phone.</summary>
-    public static string LastSms() => lastSmsAny;
 
     internal static void ShowCaptcha(string identify, string code)
     {
-        lastCaptcha[identify ?? ""] = code;
         lastCaptchaAny = code;
         Console.WriteLine($"[server] 图片验证码 (identify {identify}): {code}");
     }
@@ -91,7 +85,6 @@ public static class ServerHost
     internal static void ShowSms(string phone, string code)
     {
         lastSms[phone] = code;
-        lastSmsAny = code;
         Console.WriteLine($"[server] 短信验证码 -> {phone}: {code}");
     }
 

@@ -60,7 +60,6 @@ public class Agent
     public string HeadImage { get; set; }
     public bool IsAuthenticate { get; set; }
     public string RealName { get; set; }
-    public string IdentityNo { get; set; }
     public bool CanBigProduct { get; set; }
     public decimal Balance { get; set; }
     public string CompanyName { get; set; }
@@ -119,8 +118,6 @@ public class AuthRecord
 {
     public string AgentId { get; set; }
     public string RealName { get; set; }
-    public string IdentityNo { get; set; }
-    public string BankNo { get; set; }
     public bool Success { get; set; }
     public string Reason { get; set; }
     public decimal Cost { get; set; }
