@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms: pages (Page, ContentPage, NavigationPage, MultiPage, CarouselPage, TabbedPage) and Application.
+// Stand-in for Xamarin.Forms: pages (Page, ContentPage, NavigationPage, MultiPage, CarouselPage) and Application.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

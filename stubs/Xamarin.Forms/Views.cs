@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms: controls (Label, Button, Image, Entry, Editor, Picker, Switch, BoxView, ActivityIndicator, ProgressBar, WebView).
+// Stand-in for Xamarin.Forms: controls (Label, Button, Image, Entry, Editor, Picker).
 using System;
 using System.Collections;
 using System.Collections.Generic;
