@@ -103,7 +103,7 @@ namespace DaiLi.Tests
         }
 
         [Fact]
-        public void RankingsShowFiveBoardsAndTheDotFollowsTheBoard()
+        public void RankingsShowFiveBoardsByPeriodAndTheDotFollowsTheBoard()
         {
             using var run = Start();
             run.Tap("我的");
@@ -111,6 +111,11 @@ namespace DaiLi.Tests
             Shows(run, "> ListPage", "龙虎榜", "list_team", "list_person", "list_reward", "list_are_share", "list_vip_share",
                 "138****0001", "我的名次:1", "我的名次: 暂无数据", "林峰");
             Assert.Equal(0, GoldDot(run));
+            string TeamBoard() => string.Join(" ", run.Phone.Screen.SkipWhile(i => i.Text != "list_team").TakeWhile(i => i.Text != "list_person")
+                .Where(i => i.Kind == "label" && !i.Text.Contains("榜") && !i.Text.Contains("*")).Select(i => i.Text));
+            Assert.Equal("张伟 李娜 徐丽 王强 赵敏 我的名次:1", TeamBoard());
+            run.Tap("日榜");
+            Assert.Equal("张伟 李娜 王强 徐丽 赵敏 我的名次:1", TeamBoard());   // today's new members: 10, 5, 2, 1, 1
             var scroll = run.Number("horizontal at");
             run.Do($"drag {scroll}");
             Assert.Equal(1, GoldDot(run));

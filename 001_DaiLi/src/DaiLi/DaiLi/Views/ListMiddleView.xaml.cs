@@ -64,13 +64,13 @@ namespace DaiLi.Views
 						timeType = Enum.TimeSpanType.Total;
 						break;
 					case "月榜":
-						timeType = Enum.TimeSpanType.Total;
+						timeType = Enum.TimeSpanType.Month;
 						break;
 					case "周榜":
-						timeType = Enum.TimeSpanType.Total;
+						timeType = Enum.TimeSpanType.Week;
 						break;
 					case "日榜":
-						timeType = Enum.TimeSpanType.Total;
+						timeType = Enum.TimeSpanType.Today;
 						break;
 					}
 					GetData();
