@@ -113,6 +113,12 @@ namespace Xamarin.Forms.Internals
 			}
 		}
 
+		/// <summary>Forgets what an app run before in this process left: queued actions, timers and alerts (unanswered, as its process is gone).</summary>
+		public static void Clear()
+		{
+			lock (_lock) { _queue.Clear(); _timers.Clear(); _alerts.Clear(); }
+		}
+
 		/// <summary>Open alerts and action sheets, oldest first; the top one is the last.</summary>
 		public static IReadOnlyList<AlertRequest> Alerts { get { lock (_lock) return _alerts.ToList(); } }
 

@@ -60,6 +60,7 @@ namespace PhoneDevice
         public static Phone Start(Assembly app = null, string dir = null)
         {
             Current?.Stop();
+            DeviceHost.Clear();
             dir = dir ?? Environment.GetEnvironmentVariable("DAILI_DEVICE_DIR")
                 ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".daili-device");
             var phone = Current = new Phone(app ?? Assembly.GetEntryAssembly(), dir);
@@ -69,7 +70,6 @@ namespace PhoneDevice
             phone.OnMain(() =>
             {
                 // What an app run before in this process left on the screen goes with it.
-                foreach (var alert in DeviceHost.Alerts) alert.Dismiss();
                 foreach (var popup in PopupNavigation.PopupStack) PopupNavigation.RemovePageAsync(popup, false);
                 var launcher = phone.App.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
                     ?? throw new InvalidOperationException("no activity with MainLauncher = true in " + phone.App.GetName().Name);
@@ -220,7 +220,7 @@ namespace PhoneDevice
                 photo = new PhotoAsk { Caller = from as Activity, Code = requestCode, Kind = intent.Action == Intent.ActionPick ? "album" : "camera" };
             }
             else if (intent.Action == Intent.ActionView && intent.Data != null)
-                lock (news) news.Add("opened: " + intent.Data);
+                lock (news) news.Add("opened: " + intent.Data + (intent.Type == null ? "" : " as " + intent.Type));
             else
                 throw new InvalidOperationException("No Activity found to handle Intent { act=" + intent.Action + " }");
         }
