@@ -44,7 +44,9 @@ namespace Android.Content
         public Android.Net.Uri Data { get; set; }
         public Type Component { get; }
         public Intent AddFlags(ActivityFlags flags) => this;
-        public Intent SetType(string type) => this;
+        public string Type { get; private set; }
+        public Intent SetType(string type) { Type = type; return this; }
+        public Intent SetDataAndType(Android.Net.Uri data, string type) { Data = data; Type = type; return this; }
 
         readonly Dictionary<string, string> extras = new Dictionary<string, string>();
         public Intent PutExtra(string name, string value) { extras[name] = value; return this; }

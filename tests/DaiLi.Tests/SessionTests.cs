@@ -73,13 +73,15 @@ namespace DaiLi.Tests
         }
 
         [Fact]
-        public void NewerVersionIsOfferedOnceAndDownloadsTheApk()
+        public void NewerVersionIsOfferedOnceAndItsApkOpensInTheInstaller()
         {
             using var run = NewVersion(false);
             Assert.True(run.WaitFor(Ask), run.Screen);
-            Assert.Contains("toast: 下载完成", run.Tap("前往"));
+            var screen = run.Tap("前往");
+            Assert.Contains("toast: 下载完成", screen);
             var apk = Path.Combine(run.Dir, "sdcard/Android/data/com.dorberel.daili/files/Download/daili.apk");
             Assert.True(new FileInfo(apk).Length > 100000);
+            Assert.Contains("opened: " + new Uri(apk).AbsoluteUri + " as application/vnd.android.package-archive", screen);
 
             run.PassGuide().Login();
             Assert.Contains("版本号:1.0.0(有新版本)", Settings(run));

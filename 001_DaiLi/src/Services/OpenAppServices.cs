@@ -3,5 +3,6 @@ namespace DaiLi.Services
     public interface IOpenAppServices
     {
         void Open(string url);
+        void InstallApk(string path);
     }
 }

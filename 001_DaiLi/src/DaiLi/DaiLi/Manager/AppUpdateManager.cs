@@ -42,6 +42,7 @@ namespace DaiLi.Manager
                     {
                         DialogManager.Dismiss();
                         DialogManager.Show("下载完成", true);
+                        DependencyService.Get<IOpenAppServices>().InstallApk(path);
                     }
                     else if (downloadFile.Status == DownloadFileStatus.FAILED)
                     {

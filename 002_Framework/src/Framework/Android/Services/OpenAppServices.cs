@@ -13,5 +13,14 @@ namespace DaiLi.Android.Droid
             intent.AddFlags(ActivityFlags.NewTask);
             Forms.Context.StartActivity(intent);
         }
+
+        //启动安装界面安装下载的 APK
+        public void InstallApk(string path)
+        {
+            var intent = new Intent(Intent.ActionView);
+            intent.SetDataAndType(global::Android.Net.Uri.FromFile(new Java.IO.File(path)), "application/vnd.android.package-archive");
+            intent.AddFlags(ActivityFlags.NewTask);
+            Forms.Context.StartActivity(intent);
+        }
     }
 }
