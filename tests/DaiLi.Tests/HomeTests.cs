@@ -1,4 +1,6 @@
 using System.Linq;
+using DaiLi.Server;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace DaiLi.Tests
@@ -27,6 +29,13 @@ namespace DaiLi.Tests
             Shows(run, "> MainPage");
         }
 
+        // 张伟's new members in a period (1 month, 2 week) as the server counts them from the seed's minutes-ago times.
+        static int Invited(AppRun run, int period)
+        {
+            var s = run.Server.Services.GetRequiredService<State>();
+            return s.Children(s.AgentByPhone(AppRun.Phone1)).Count(c => State.InPeriod(c.Created, period));
+        }
+
         static int GoldDot(AppRun run) =>
             run.Phone.Screen.Where(i => i.Kind == "button").ToList().FindIndex(i => i.Text.Contains("AD9266"));
 
@@ -34,7 +43,7 @@ namespace DaiLi.Tests
         public void HomeTabShowsTheReportsAndThePagedWithdrawalHistory()
         {
             using var run = Start();
-            Shows(run, "张伟", "authened", "3人", "5人", "7人", "14人", "141.26元", "694.05元", "4单", "23单", "4500.50元",
+            Shows(run, "张伟", "authened", "3人", Invited(run, 2) + "人", Invited(run, 1) + "人", "14人", "141.26元", "694.05元", "4单", "23单", "4500.50元",
                 "13 rows", "200.00 | 处理中", "710.00 | 成功");
             run.Do($"refresh {run.Number("13 rows")}");
             Shows(run, "13 rows");
@@ -67,7 +76,7 @@ namespace DaiLi.Tests
             run.Do($"end {run.Number("10 rows")}");
             Shows(run, "总人数：14人", "14 rows", "昵称: 李娜 | 手机号: 138****0002", "昵称: DORBEREL-0106");
             run.Tap("本月人数");
-            Shows(run, "总人数：7人", "7 rows");
+            Shows(run, $"总人数：{Invited(run, 1)}人", $"{Invited(run, 1)} rows");
             run.Tap("全部");
             Shows(run, "总人数：14人", "10 rows");
             run.Tap("今日人数");
@@ -98,6 +107,9 @@ namespace DaiLi.Tests
             Shows(run, "共计：9人", "9 rows", "昵称: 王强");
             run.Do($"refresh {run.Number("9 rows")}");
             Shows(run, "共计：9人", "昵称: 王强");
+            run.Do("network off");
+            run.Do("network on");
+            Shows(run, "> TeamDetailPage", "logo_fly1_glod", "共计：9人");
             run.Tap("back");
             Shows(run, "> MainPage", "总人数：14人");
         }
@@ -116,6 +128,11 @@ namespace DaiLi.Tests
             Assert.Equal("张伟 李娜 徐丽 王强 赵敏 我的名次:1", TeamBoard());
             run.Tap("日榜");
             Assert.Equal("张伟 李娜 王强 徐丽 赵敏 我的名次:1", TeamBoard());   // today's new members: 10, 5, 2, 1, 1
+            string VipBoard() => string.Join(" ", run.Phone.Screen.SkipWhile(i => i.Text != "list_vip_share")
+                .Where(i => i.Kind == "label" && !i.Text.Contains("榜") && !i.Text.Contains("*")).Select(i => i.Text));
+            Assert.Equal("林峰 刘洋 郭欣 我的名次: 暂无数据", VipBoard());
+            run.Do($"tap {run.Phone.Screen.SkipWhile(i => i.Text != "list_vip_share").First(i => i.Text.StartsWith("日榜")).Number}");
+            Assert.Equal("林峰 刘洋 我的名次: 暂无数据", VipBoard());   // today only two VIP centres sold
             var scroll = run.Number("horizontal at");
             run.Do($"drag {scroll}");
             Assert.Equal(1, GoldDot(run));

@@ -167,6 +167,8 @@ namespace DaiLi.Tests
                 run.Type("请输入持卡人", "李娜");
                 run.Type("请输入银行卡号", "6222020200112233445");
                 run.Type("请输入开户行", "工行杭州分行");
+                run.Tap("提 交");
+                Has(run, "toast: 有信息未输入！");
                 run.Do($"pick {run.Number("选择银行卡")} 中国工商银行");
                 run.Do($"pick {run.Number("选择省")} 浙江省");
                 run.Do($"pick {run.Number("选择市")} 杭州市");

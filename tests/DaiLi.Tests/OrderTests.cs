@@ -126,6 +126,17 @@ namespace DaiLi.Tests
             Row(run, "DL1805000049");
             Assert.Contains("== popup: OrderDetailListPage", run.Screen);
             Assert.Contains("订单号:  DL1805000049", run.Screen);
+            Assert.Contains("结果：1单", run.Do("back"));
+            Assert.Contains("结果：1单", run.Do("refresh " + run.Number("rows")));
+
+            // 新的查询从第一页翻起
+            run.Type("输入订单号", "DL");
+            run.Do("return " + run.Number("输入订单号"));
+            run.Do("end " + run.Number("rows"));
+            Assert.Contains("list 25 rows", run.Do("end " + run.Number("rows")));
+            run.Do("return " + run.Number("输入订单号"));
+            Assert.Contains("list 10 rows", run.Screen);
+            Assert.Contains("list 20 rows", run.Do("end " + run.Number("rows")));
         }
     }
 }

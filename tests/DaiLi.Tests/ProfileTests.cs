@@ -129,6 +129,9 @@ namespace DaiLi.Tests
                 Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new DaiLi.Pages.AdviceToSharePage()));
             var s = run.Do("screen");
             Assert.Contains("多贝乐亲肤洗衣液 2kg | 会员价 | 39.90 | 零售价 | 59.00", s);
+            s = run.Tap("爆款推荐");
+            Assert.Contains("多贝乐年货大礼包", s);
+            Assert.DoesNotContain("多贝乐亲肤洗衣液", s);
             Assert.Contains("opened: com.belnovio.app://", run.Tap("推荐"));
         }
     }

@@ -9,12 +9,12 @@ namespace DaiLi.Tests
     {
         const string Ask = "有新版本发布了，是否前往更新？", Force = "有新版本发布了，为不影响使用，请前往更新！";
 
-        // The app (1.0.0) against a server whose Android version is 1.0.1.
-        static AppRun NewVersion(bool force)
+        // The app (1.0.0) against a server whose Android version is 1.0.1 (or the version given).
+        static AppRun NewVersion(bool force, string version = "1.0.1")
         {
             var file = Path.Combine(Path.GetTempPath(), "daili-data-" + Guid.NewGuid().ToString("N") + ".json");
             File.WriteAllText(file, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")).Replace(
-                "\"AppType\": 60, \"Version\": \"1.0.0\", \"ForceUpdate\": false", $"\"AppType\": 60, \"Version\": \"1.0.1\", \"ForceUpdate\": {(force ? "true" : "false")}"));
+                "\"AppType\": 60, \"Version\": \"1.0.0\", \"ForceUpdate\": false", $"\"AppType\": 60, \"Version\": \"{version}\", \"ForceUpdate\": {(force ? "true" : "false")}"));
             var run = new AppRun(true, file);
             File.Delete(file);
             return run;
@@ -87,6 +87,16 @@ namespace DaiLi.Tests
             Assert.Contains("版本号:1.0.0(有新版本)", Settings(run));
             Assert.DoesNotContain("== alert", run.Tap("检查更新"));
             Assert.DoesNotContain("== alert", run.Do("home"));
+        }
+
+        [Fact]
+        public void VersionsAreComparedPartByPart()
+        {
+            using var run = NewVersion(false, "1.1");
+            Assert.True(run.WaitFor(Ask), run.Screen);
+            run.Tap("取消");
+            run.PassGuide().Login();
+            Assert.Contains("版本号:1.0.0(有新版本)", Settings(run));
         }
 
         [Fact]

@@ -160,7 +160,7 @@ namespace DaiLi.Control
                         tempSelectBtn.Image = list[defaultIndex].ImgUnSelect;
                         imgView.Image = list[imgView.TagT].ImgSelect;
 
-                        ListName[defaultIndex].TextColor = Color.Silver;
+                        ListName[defaultIndex].TextColor = labColor.UnSelectColor;
                         ListName[imgView.TagT].TextColor = labColor.SelectColor;
                         defaultIndex = imgView.TagT;
                         tempSelectBtn = imgView;
@@ -191,7 +191,7 @@ namespace DaiLi.Control
                         tempSelectBtn.Image = list[defaultIndex].ImgUnSelect;
                         ListBtn[index].Image = list[ListBtn[index].TagT].ImgSelect;
 
-                        ListName[defaultIndex].TextColor = Color.Silver;
+                        ListName[defaultIndex].TextColor = labColor.UnSelectColor;
                         ListName[ListBtn[index].TagT].TextColor = labColor.SelectColor;
                         defaultIndex = ListBtn[index].TagT;
                         tempSelectBtn = ListBtn[index];

@@ -122,11 +122,10 @@ namespace DaiLi.Pages
                                           if (res.Code == 0)
                                           {
                                               DialogManager.Show("验证码发送成功", true);
+                                              code.StartTimer();
                                           }
                                           else
                                               DialogManager.Show(res.Message, false);
-
-                                          code.StartTimer();
                                       });
                                    },
                                    (httpError) =>

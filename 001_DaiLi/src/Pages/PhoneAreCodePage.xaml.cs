@@ -42,6 +42,7 @@ namespace DaiLi.Pages
                         list = result.Data;
                         Device.BeginInvokeOnMainThread(() =>
                         {
+                            stack.Children.Clear();
                             foreach (var item in list)
                             {
                                 InitItems(item);

@@ -149,7 +149,7 @@ namespace DaiLi
                 {
                     if (result != null)
                     {
-                        if (result.Code == 0)//请求成功
+                        if (result.Code == 0 && result.Data != null)//请求成功
                         {
                             CheckVersion(result.Data);
                         }
@@ -169,8 +169,8 @@ namespace DaiLi
         static void CheckVersion(SysUpdate model)
         {
             var version = model.Version;
-            var currVersion = DependencyService.Get<IDeviceInfoServices>().CurrentVersion().Version.Replace('.', '0').ToInt();
-            var getVersion = model.Version.Replace('.', '0').ToInt();
+            var currVersion = DependencyService.Get<IDeviceInfoServices>().CurrentVersion().Version.ToVersion();
+            var getVersion = model.Version.ToVersion();
             if (!string.IsNullOrEmpty(model.Version))
             {
                 DefaultConfig.ServicesAppVersion = model.Version;
@@ -253,6 +253,8 @@ namespace DaiLi
 
                if (!e.IsConnected)
                {
+                    if (no_network != null)
+                        return;
                     no_network = new NoNetworkPage();
                    Device.BeginInvokeOnMainThread(() =>
                    {

@@ -141,7 +141,8 @@ namespace DaiLi.Pages
             {
                 if (DefaultConfig.UserInfo.UserLevel == UserLevel.Area)
                 {
-                    if (!string.IsNullOrEmpty(cardNo.input.Text) && !string.IsNullOrEmpty(UserName.input.Text) && !string.IsNullOrEmpty(BankOfDeposit.input.Text))
+                    if (!string.IsNullOrEmpty(cardNo.input.Text) && !string.IsNullOrEmpty(UserName.input.Text) && !string.IsNullOrEmpty(BankOfDeposit.input.Text)
+                        && BankName.picker.SelectedItem != null && BankOfAre.SPick.SelectedItem != null && BankOfAre.pickTwo.SelectedItem != null)
                     {
                         model = new AgentBankCardModel
                         {

@@ -250,7 +250,7 @@ namespace DaiLi.Pages
             HttpRequest.AsyncPost<LoginAPIMode, LoginAPIResultModel>(APIPath.Login, model,
                     (result) =>//请求成功，刚返回数据
                     {
-
+                        DialogManager.Dismiss();
                         if (result == null)
                             return;
                         if (result.Code == 0)

@@ -170,6 +170,7 @@ namespace DaiLi.Pages
 			{
 				System.Diagnostics.Debug.WriteLine(e);
                 DependencyService.Get<IProgressHUD>().dismiss();
+                DialogManager.Show("上传失败", false);
             }
         }
 

@@ -62,7 +62,7 @@ namespace DaiLi.Pages
             MembersListView.isExtra = false;
             base.OnAppearing();
 
-            SearchData("", model.UserId, 0, UserInfoQueryType.Total, UserLevel.All);
+            SearchData("", model.UserId, 0, UserInfoQueryType.Total, levelCurrent);
         }
 
         protected override void OnDisappearing()
@@ -211,8 +211,8 @@ namespace DaiLi.Pages
                     if (listUsersInfo.Count / 10d > PageIndex)
 					{
 						PageIndex++;
+                        TapChoose(PageIndex);
 					}
-                    TapChoose(PageIndex);
 				}
 			}
 			catch (Exception)
@@ -227,6 +227,8 @@ namespace DaiLi.Pages
 
 		void SearchData(string key, string userId, int index, UserInfoQueryType type, UserLevel level)
 		{
+			if (index == 0)
+				PageIndex = 0;
 			Device.BeginInvokeOnMainThread(() =>
 			{
 				var baseModel = new ModelBase<SearchUserInfoModel>();

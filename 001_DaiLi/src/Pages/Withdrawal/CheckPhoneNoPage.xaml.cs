@@ -98,9 +98,9 @@ namespace DaiLi.Pages.Withdrawal
                             if (res.Code == 0)
                             {
                                 DialogManager.Show("验证码发送成功", true);
+                                code.StartTimer();
                             }
                             else DialogManager.Show(res.Message, false);
-                            code.StartTimer();
                         });
                     }, delegate (APIException httpError)
                     {

@@ -26,5 +26,14 @@ namespace DaiLi
             decimal.TryParse(value, out result);
             return result;
         }
+
+        /// <summary>
+        /// 转为版本号(按段比较)，不能转换时为 0.0
+        /// </summary>
+        public static Version ToVersion(this string value)
+        {
+            Version result;
+            return Version.TryParse(value, out result) ? result : new Version(0, 0);
+        }
     }
 }

@@ -49,7 +49,7 @@ namespace DaiLi.Pages
                 if (editor.Text == "请输入申请理由")
                 {
                     editor.Text = "";
-
+                    editor.TextColor = Color.Black;
                 }
             };
             editor.Unfocused += (object sender, FocusEventArgs e) =>

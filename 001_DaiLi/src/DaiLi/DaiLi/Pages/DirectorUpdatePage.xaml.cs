@@ -101,6 +101,7 @@ namespace DaiLi.Pages
                 if (this.reason.Text == "请输入申请理由")
                 {
                     this.reason.Text = "";
+                    this.reason.TextColor = Color.Black;
                 }
             };
             this.reason.Unfocused += (object sender, FocusEventArgs e) =>
@@ -187,6 +188,7 @@ namespace DaiLi.Pages
             Xamarin.Forms.DependencyService.Get<IProgressHUD>().show("", -1);
             HttpRequest.AsyncPost<ModelBase<DirectorUpgradeModel>, APIResultModel<object>>(APIPath.DirectorUpgrade, cb, (result) =>
             {
+                DialogManager.Dismiss();
                 if (result == null)
                     return;
                 if (result.Code == 0)
@@ -196,7 +198,7 @@ namespace DaiLi.Pages
                         Xamarin.Forms.DependencyService.Get<IProgressHUD>().dismiss();
                         DisplayAlert("提示", "提交信息成功，请等待客服联系。", "确定").ContinueWith(arg =>
                         {
-                            Navigation.PopAsync();
+                            Device.BeginInvokeOnMainThread(() => Navigation.PopAsync());
                         });
                     });
 

@@ -98,7 +98,7 @@ namespace DaiLi.Pages
 
         private void SubBtn_Clicked(object sender, EventArgs e)
         {
-            if (this.editText.Text == this.placehold)
+            if (string.IsNullOrEmpty(this.editText.Text) || this.editText.Text == this.placehold)
             {
                 DialogManager.Show("有信息未输入", false); return;
             }

@@ -514,6 +514,7 @@ namespace DaiLi.Pages
 				DependencyService.Get<IProgressHUD>().show("");
 				HttpRequest.AsyncPost(APIPath.DirectorUpgradeCheck, model, (BaseAPIResultModel result) =>
 				{
+					DialogManager.Dismiss();
 					if (result == null)
 						return;
 					if (result.Code == 0)

@@ -130,8 +130,8 @@ namespace DaiLi.Pages
 
             if (!string.IsNullOrEmpty(DefaultConfig.ServicesAppVersion))
             {
-                int getVersion = DefaultConfig.ServicesAppVersion.Replace('.', '0').ToInt();
-                int currVersion = Xamarin.Forms.DependencyService.Get<IDeviceInfoServices>().CurrentVersion().Version.Replace('.', '0').ToInt();
+                var getVersion = DefaultConfig.ServicesAppVersion.ToVersion();
+                var currVersion = Xamarin.Forms.DependencyService.Get<IDeviceInfoServices>().CurrentVersion().Version.ToVersion();
                 if (getVersion > currVersion)
                 {
                     version.Text = "版本号:" + DefaultConfig.CurrentAPPInfo.Version + "(有新版本)";
@@ -176,7 +176,7 @@ namespace DaiLi.Pages
                 {
                     if (result == null)
                         return;
-                    if (result.Code == 0)
+                    if (result.Code == 0 && result.Data != null)
                     {
                         CheckVersion(result.Data);
                     }
@@ -204,8 +204,8 @@ namespace DaiLi.Pages
         private void CheckVersion(SysUpdate model)
         {
             var curVersion = Xamarin.Forms.DependencyService.Get<IDeviceInfoServices>().CurrentVersion().Version;
-            int currVersion = curVersion.Replace('.', '0').ToInt();
-            int getVersion = model.Version.Replace('.', '0').ToInt();
+            var currVersion = curVersion.ToVersion();
+            var getVersion = model.Version.ToVersion();
 
             Device.BeginInvokeOnMainThread(async () =>
             {

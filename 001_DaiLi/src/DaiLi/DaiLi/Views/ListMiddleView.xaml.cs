@@ -94,6 +94,9 @@ namespace DaiLi.Views
 					if(result.Code == 0){
 						System.Diagnostics.Debug.WriteLine(result.Data);
 						Device.BeginInvokeOnMainThread(() => {
+							foreach(var lab in new [] { name_one, phone_one, name_two, phone_two, name_three, phone_three, name_four, phone_four, name_five, phone_five })
+								lab.Text = "";
+							my_list.Text = "我的名次: 暂无数据";
 							foreach(var tmp in result.Data){
 								switch(tmp.OrderNo){
 								case 1:

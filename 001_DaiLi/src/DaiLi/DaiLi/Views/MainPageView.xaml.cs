@@ -513,9 +513,13 @@ namespace DaiLi.Views
             invitePostData.Sign = invitePostData.MakeSign();
             HttpRequest.AsyncPost<ModelBase<int>, APIResultModel<ObservableCollection<WithdrawItemReponseModel>>>(APIPath.WithdrawList, invitePostData, result =>
             {
-                System.Diagnostics.Debug.WriteLine(result.Data);
+                System.Diagnostics.Debug.WriteLine(result?.Data);
+                if (invitePostData.Data != pageIndex)//下拉刷新前请求的页
+                    return;
 
                 isRequestData = false;
+                if (result == null)
+                    return;
 
                 if (pageIndex == 0 && result.Data.Count == 0)
                 {
@@ -526,22 +530,22 @@ namespace DaiLi.Views
                 }
                 else if (pageIndex == 0)
                 {
-                    list_order.IsVisible = true;
-                    listOrder = result.Data;
                     Device.BeginInvokeOnMainThread(() =>
                     {
+                        list_order.IsVisible = true;
+                        listOrder = result.Data;
                         list_order.ItemsSource = listOrder;
                     });
                 }
                 else
                 {
-                    list_order.IsVisible = true;
-                    foreach (var item in result.Data)
-                    {
-                        listOrder.Add(item);
-                    }
                     Device.BeginInvokeOnMainThread(() =>
                     {
+                        list_order.IsVisible = true;
+                        foreach (var item in result.Data)
+                        {
+                            listOrder.Add(item);
+                        }
                         list_order.ItemsSource = listOrder;
                     });
                 }

@@ -283,6 +283,7 @@ namespace DaiLi.Views
                 {
                     if (result == null)
                     {
+                        DialogManager.Dismiss();
                         return;
                     }
                     Device.BeginInvokeOnMainThread(() =>

@@ -213,7 +213,7 @@ namespace DaiLi.Pages.Authentication
                         {
 						Debug.WriteLine(arg.Result);
 
-                        UpLoadData();
+                        Device.BeginInvokeOnMainThread(UpLoadData);
                         }
                     });
             });
@@ -253,6 +253,8 @@ namespace DaiLi.Pages.Authentication
 				model,
 				result =>
 				{
+					DialogManager.Dismiss();
+					if (result == null) return;
 					Device.BeginInvokeOnMainThread(() =>
 					{
 						if (result.Code == 0)

@@ -109,6 +109,7 @@ namespace DaiLi.Pages
                 System.Diagnostics.Debug.WriteLine("点击搜索");
                 if (string.IsNullOrEmpty(search.input.Text))
                     return;
+                PageIndex = 0;
                 GetData(0, search.input.Text, OrderStatusSearch.All);
             };
             InitListView();
@@ -133,6 +134,7 @@ namespace DaiLi.Pages
             DependencyService.Get<IProgressHUD>().show("", -1);
             HttpRequest.AsyncPost<ModelBase<OrderModel>, APIResultModel<OrderResultModel>>(APIPath.Order, model, result =>
             {
+                DialogManager.Dismiss();
                 if (result == null)
                     return;
 
@@ -203,7 +205,7 @@ namespace DaiLi.Pages
             listView.WidthRequest = DefaultConfig.ScreenWidth;
             listView.Refreshing += (sender, e) =>
             {
-                GetData(0, "", OrderStatus);
+                GetData(0, search.input.Text, OrderStatus);
                 PageIndex = 0;
                 listView.EndRefresh();
             };
@@ -238,6 +240,7 @@ namespace DaiLi.Pages
             DependencyService.Get<IProgressHUD>().show("", -1);
             HttpRequest.AsyncPost<ModelBase<string>, APIResultModel<OrderTwoResultModel>>(APIPath.OrderDetail, model, result =>
             {
+                DialogManager.Dismiss();
                 if (result == null)
                     return;
                 if (result.Code == 0)

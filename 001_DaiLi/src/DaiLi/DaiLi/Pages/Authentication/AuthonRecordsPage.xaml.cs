@@ -98,11 +98,12 @@ namespace DaiLi.Pages.Authentication
                             {
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
-                                    if (PageIndex == 0 && result.Data.Count == 0)
+                                    if (pageIndex == 0 && result.Data.Count == 0)
                                     {
                                         DialogManager.Show("无数据", false);
+                                        listRecords.Clear();
                                     }
-                                    else if (PageIndex == 0)
+                                    else if (pageIndex == 0)
                                     {
                                         listRecords.Clear();
                                         foreach (var item in result.Data)

@@ -360,10 +360,11 @@ namespace DaiLi.Pages.Authentication
             {
                 System.Diagnostics.Debug.WriteLine(e);
                 DependencyService.Get<Framework.Services.IProgressHUD>().dismiss();
+                DialogManager.Show("上传失败", false);
             }
         }
 
-        void UpLoadImage(MediaPickerFile mediaFile)
+        async void UpLoadImage(MediaPickerFile mediaFile)
         {
             if (mediaFile == null) return;
 
@@ -374,7 +375,7 @@ namespace DaiLi.Pages.Authentication
             try
             {
                 DependencyService.Get<Framework.Services.IProgressHUD>().show("", -1);
-                var result = new HttpRequest().Post<object, UpLoadImageResultModel>(APIPath.Root + "UploadImage/Index.aspx", entity);
+                var result = await Task.Run(() => new HttpRequest().Post<object, UpLoadImageResultModel>(APIPath.Root + "UploadImage/Index.aspx", entity));
                 if (result.IsSuccess)
                 {
                     DependencyService.Get<Framework.Services.IProgressHUD>().dismiss();
@@ -405,6 +406,7 @@ namespace DaiLi.Pages.Authentication
             {
                 System.Diagnostics.Debug.WriteLine(e);
                 DependencyService.Get<Framework.Services.IProgressHUD>().dismiss();
+                DialogManager.Show("上传失败", false);
             }
         }
     }

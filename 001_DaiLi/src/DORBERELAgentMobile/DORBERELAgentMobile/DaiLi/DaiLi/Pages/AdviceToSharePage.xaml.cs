@@ -47,6 +47,7 @@ namespace DaiLi.Pages {
 				var s = sender as Label;
 				System.Diagnostics.Debug.WriteLine(s.Text);
 				this.ChangeType(s);
+				this.GetRecommendedData(s.Text == "精选推荐" ? 0 : 1, 0);
 			};
 		}
 		void ChangeType(Label lab) {
