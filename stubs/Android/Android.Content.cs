@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Android: Android.Content (Context, Intent, ClipboardManager) and Android.Content.PM, on the device.
+// Stand-in for Xamarin.Android: Android.Content (Context, Intent, ContentResolver, ClipboardManager) and Android.Content.PM, on the device.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +17,7 @@ namespace Android.Content
         public string PackageName => Phone.Current.Manifest.Package;
         public PackageManager PackageManager { get; } = new PackageManager();
         public Android.Content.Res.Resources Resources { get; } = new Android.Content.Res.Resources();
+        public ContentResolver ContentResolver { get; } = new ContentResolver();
 
         public Java.IO.File FilesDir => Dir(Path.Combine(Phone.Current.Dir, "data", PackageName, "files"));
         public Java.IO.File GetExternalFilesDir(string type) =>
@@ -48,9 +49,22 @@ namespace Android.Content
         public Intent SetType(string type) { Type = type; return this; }
         public Intent SetDataAndType(Android.Net.Uri data, string type) { Data = data; Type = type; return this; }
 
-        readonly Dictionary<string, string> extras = new Dictionary<string, string>();
+        readonly Dictionary<string, object> extras = new Dictionary<string, object>();
         public Intent PutExtra(string name, string value) { extras[name] = value; return this; }
-        public string GetStringExtra(string name) => extras.TryGetValue(name, out var value) ? value : null;
+        public Intent PutExtra(string name, Android.Net.Uri value) { extras[name] = value; return this; }
+        public string GetStringExtra(string name) => Extra(name) as string;
+        internal object Extra(string name) => extras.TryGetValue(name, out var value) ? value : null;
+    }
+
+    // Opens what a Uri names: a file:// Uri's file, or a photo of the phone's media store (content://media/...).
+    public class ContentResolver
+    {
+        public Stream OpenInputStream(Android.Net.Uri uri)
+        {
+            var text = uri.ToString();
+            if (text.StartsWith("file://")) return File.OpenRead(uri.Path);
+            return File.OpenRead(Phone.Current.MediaFile(text) ?? throw new FileNotFoundException("No content provider: " + text));
+        }
     }
 
     // The phone's one clipboard.

@@ -32,6 +32,7 @@ namespace Android.Provider
     public static class MediaStore
     {
         public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
+        public const string ExtraOutput = "output";
     }
 }
 

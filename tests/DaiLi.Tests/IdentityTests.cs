@@ -122,7 +122,9 @@ namespace DaiLi.Tests
                 Assert.Equal(source == "相机" ? "camera" : "album", run.Phone.PhotoAsked);
                 run.Do("photo " + png);
             }
-            Assert.Equal(2, run.Phone.Screen.Count(i => i.Text == png + " (tap)"));
+            var shot = Path.Combine(run.Dir, "sdcard", "Android", "data", run.Phone.Manifest.Package, "files", "photo.jpg");
+            Assert.Contains($"image {shot} (tap)\n", run.Screen);
+            Assert.Contains("image (stream) (tap)\n", run.Screen);
             run.Tap("提交审核");
             Assert.Contains("toast: 未选择全身照", run.Screen);
             run.Tap("sfz_up_3");

@@ -1,4 +1,4 @@
-// Stand-in for the device that runs the app: the phone's main loop, its activities, its disk, its clipboard, and a
+// Stand-in for the device that runs the app: the phone's main loop, its activities, its disk, its media store, its clipboard, and a
 // finger (commands) for a person on stdin or for tests in-process. The screen it prints is in Screen.cs.
 using System;
 using System.Collections.Generic;
@@ -47,7 +47,13 @@ namespace PhoneDevice
         Thread main;
         PhotoAsk photo;
 
-        class PhotoAsk { public Activity Caller; public int Code; public string Kind; }
+        class PhotoAsk { public Activity Caller; public int Code; public string Kind; public Android.Net.Uri Output; }
+
+        // The media store: content://media/external/images/media/N is the N-th photo chosen in the album.
+        const string MediaUri = "content://media/external/images/media/";
+        readonly List<string> media = new List<string>();
+        internal string MediaFile(string uri) =>
+            uri.StartsWith(MediaUri) && int.TryParse(uri.Substring(MediaUri.Length), out var n) && n >= 1 && n <= media.Count ? media[n - 1] : null;
 
         Phone(Assembly app, string dir)
         {
@@ -217,7 +223,8 @@ namespace PhoneDevice
                 DeviceHost.Post(() => Launch(intent));
             else if (intent.Action == MediaStore.ActionImageCapture || intent.Action == Intent.ActionPick)
             {
-                photo = new PhotoAsk { Caller = from as Activity, Code = requestCode, Kind = intent.Action == Intent.ActionPick ? "album" : "camera" };
+                photo = new PhotoAsk { Caller = from as Activity, Code = requestCode, Kind = intent.Action == Intent.ActionPick ? "album" : "camera",
+                    Output = intent.Extra(MediaStore.ExtraOutput) as Android.Net.Uri };
             }
             else if (intent.Action == Intent.ActionView && intent.Data != null)
                 lock (news) news.Add("opened: " + intent.Data + (intent.Type == null ? "" : " as " + intent.Type));
@@ -383,7 +390,17 @@ namespace PhoneDevice
         {
             var ask = photo;
             photo = null;
-            var data = path == null ? null : new Intent { Data = Android.Net.Uri.FromFile(new Java.IO.File(path)) };
+            Intent data = null;
+            if (path != null && ask.Kind == "album")
+            {
+                // As Android: the album answers with the photo's content:// Uri in the media store, not its file.
+                if (!media.Contains(path)) media.Add(path);
+                data = new Intent { Data = Android.Net.Uri.Parse(MediaUri + (media.IndexOf(path) + 1)) };
+            }
+            else if (path != null && ask.Output != null)
+                File.Copy(path, ask.Output.Path, true); // the camera writes the photo to the output file, no data Uri
+            else if (path != null)
+                data = new Intent(); // without an output: no data Uri, only a thumbnail in the extras (which nothing here reads)
             ask.Caller?.ActivityResult(ask.Code, path == null ? Result.Canceled : Result.Ok, data);
             return null;
         }

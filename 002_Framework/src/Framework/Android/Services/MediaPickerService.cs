@@ -59,8 +59,13 @@ namespace Framework.Droid
             var intent = new Intent(Intent.GetStringExtra("action"));
             if (intent.Action == Intent.ActionPick)
                 intent.SetType("image/*");
-            StartActivityForResult(intent, 1);
+            else //不给输出位置时相机只返回缩略图: 让它把照片写到 photo.jpg
+                intent.PutExtra(MediaStore.ExtraOutput, Android.Net.Uri.FromFile(new Java.IO.File(PhotoPath)));
+            if (bundle == null) //重建时 (旋转/进程恢复) 相机或相册已打开
+                StartActivityForResult(intent, 1);
         }
+
+        string PhotoPath => Path.Combine(GetExternalFilesDir(null).AbsolutePath, "photo.jpg");
 
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
@@ -68,9 +73,14 @@ namespace Framework.Droid
             MediaPickerFile file = null;
             if (resultCode == Result.Ok && data?.Data != null)
             {
-                var path = data.Data.Path;
-                file = new MediaPickerFile { Base64Image = Convert.ToBase64String(File.ReadAllBytes(path)), Source = ImageSource.FromFile(path) };
+                //相册返回 content:// 地址, 不是文件路径, 要经 ContentResolver 读
+                var bytes = new MemoryStream();
+                using (var stream = ContentResolver.OpenInputStream(data.Data))
+                    stream.CopyTo(bytes);
+                file = new MediaPickerFile { Base64Image = Convert.ToBase64String(bytes.ToArray()), Source = ImageSource.FromStream(() => new MemoryStream(bytes.ToArray())) };
             }
+            else if (resultCode == Result.Ok) //相机不返回地址, 照片在 photo.jpg
+                file = new MediaPickerFile { Base64Image = Convert.ToBase64String(File.ReadAllBytes(PhotoPath)), Source = ImageSource.FromFile(PhotoPath) };
             pending.TrySetResult(file);
             Finish();
         }
