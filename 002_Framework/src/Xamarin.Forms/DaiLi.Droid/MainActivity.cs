@@ -50,7 +50,7 @@ namespace DaiLi.Droid
             int bits = 67108864;
             if (on)
             {
-                winParams.Flags = (WindowManagerFlags)bits;
+                winParams.Flags |= (WindowManagerFlags)bits;
             }
             else
             {

@@ -24,7 +24,8 @@ namespace DaiLi.Droid
                 case ReturnType.Send: Control.ImeOptions = ImeAction.Send; break;
                 default: Control.ImeOptions = ImeAction.Done; break;
             }
-            Control.EditorAction += (sender, args) => entry.InvokeCompleted();
+            if (e.OldElement == null)
+                Control.EditorAction += (sender, args) => (Element as CustomEntry)?.InvokeCompleted();
         }
     }
 }

@@ -13,7 +13,7 @@ namespace DaiLi.Droid
         protected override void OnElementChanged(ElementChangedEventArgs<TableView> e)
         {
             base.OnElementChanged(e);
-            if (Control == null)
+            if (Control == null || e.OldElement != null)
                 return;
             Control.ScrollStateChanged += (sender, args) =>
             {
