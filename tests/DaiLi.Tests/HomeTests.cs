@@ -123,16 +123,15 @@ namespace DaiLi.Tests
             Shows(run, "> ListPage", "龙虎榜", "list_team", "list_person", "list_reward", "list_are_share", "list_vip_share",
                 "138****0001", "我的名次:1", "我的名次: 暂无数据", "林峰");
             Assert.Equal(0, GoldDot(run));
-            string TeamBoard() => string.Join(" ", run.Phone.Screen.SkipWhile(i => i.Text != "list_team").TakeWhile(i => i.Text != "list_person")
+            // A board's names and 我的名次: the labels from its image to the next board's image.
+            string Board(string image) => string.Join(" ", run.Phone.Screen.SkipWhile(i => i.Text != image).Skip(1).TakeWhile(i => !i.Text.StartsWith("list_"))
                 .Where(i => i.Kind == "label" && !i.Text.Contains("榜") && !i.Text.Contains("*")).Select(i => i.Text));
-            Assert.Equal("张伟 李娜 徐丽 王强 赵敏 我的名次:1", TeamBoard());
+            Assert.Equal("张伟 李娜 徐丽 王强 赵敏 我的名次:1", Board("list_team"));
             run.Tap("日榜");
-            Assert.Equal("张伟 李娜 王强 徐丽 赵敏 我的名次:1", TeamBoard());   // today's new members: 10, 5, 2, 1, 1
-            string VipBoard() => string.Join(" ", run.Phone.Screen.SkipWhile(i => i.Text != "list_vip_share")
-                .Where(i => i.Kind == "label" && !i.Text.Contains("榜") && !i.Text.Contains("*")).Select(i => i.Text));
-            Assert.Equal("林峰 刘洋 郭欣 我的名次: 暂无数据", VipBoard());
+            Assert.Equal("张伟 李娜 王强 徐丽 赵敏 我的名次:1", Board("list_team"));   // today's new members: 10, 5, 2, 1, 1
+            Assert.Equal("林峰 刘洋 郭欣 我的名次: 暂无数据", Board("list_vip_share"));
             run.Do($"tap {run.Phone.Screen.SkipWhile(i => i.Text != "list_vip_share").First(i => i.Text.StartsWith("日榜")).Number}");
-            Assert.Equal("林峰 刘洋 我的名次: 暂无数据", VipBoard());   // today only two VIP centres sold
+            Assert.Equal("林峰 刘洋 我的名次: 暂无数据", Board("list_vip_share"));   // today only two VIP centres sold
             var scroll = run.Number("horizontal at");
             run.Do($"drag {scroll}");
             Assert.Equal(1, GoldDot(run));
