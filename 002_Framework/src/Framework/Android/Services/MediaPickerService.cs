@@ -74,10 +74,11 @@ namespace Framework.Droid
             if (resultCode == Result.Ok && data?.Data != null)
             {
                 //相册返回 content:// 地址, 不是文件路径, 要经 ContentResolver 读
-                var bytes = new MemoryStream();
+                var copy = new MemoryStream();
                 using (var stream = ContentResolver.OpenInputStream(data.Data))
-                    stream.CopyTo(bytes);
-                file = new MediaPickerFile { Base64Image = Convert.ToBase64String(bytes.ToArray()), Source = ImageSource.FromStream(() => new MemoryStream(bytes.ToArray())) };
+                    stream.CopyTo(copy);
+                var bytes = copy.ToArray();
+                file = new MediaPickerFile { Base64Image = Convert.ToBase64String(bytes), Source = ImageSource.FromStream(() => new MemoryStream(bytes)) };
             }
             else if (resultCode == Result.Ok) //相机不返回地址, 照片在 photo.jpg
                 file = new MediaPickerFile { Base64Image = Convert.ToBase64String(File.ReadAllBytes(PhotoPath)), Source = ImageSource.FromFile(PhotoPath) };
