@@ -5,7 +5,7 @@ using Xunit;
 
 namespace DaiLi.Tests
 {
-    // Home, team, rankings and the Me tab (issue 7).
+    // Home, team, rankings and the Me tab.
     public class HomeTests
     {
         static AppRun Start(string phone = AppRun.Phone1)
