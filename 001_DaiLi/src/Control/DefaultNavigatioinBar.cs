@@ -135,7 +135,7 @@ namespace DaiLi.Control
 
         public void SetRightBtn(string imgSource)
         {
-            if (leftLab != null) return;
+            if (rightLab != null) return;
             if(Device.RuntimePlatform == "iOS")
             {
                 RightBtn.Image = imgSource;
@@ -157,11 +157,11 @@ namespace DaiLi.Control
         }
 
 
-        string leftTitle = "";
-        Label leftLab;
-        public DefaultNavigatioinBar(string leftTitle, double btnWidth = 40)
+        string rightTitle = "";
+        Label rightLab;
+        public DefaultNavigatioinBar(string rightTitle, double btnWidth = 40)
         {
-            this.leftTitle = leftTitle;
+            this.rightTitle = rightTitle;
             switch (Device.RuntimePlatform)
             {
 				case "iOS":
@@ -240,9 +240,9 @@ namespace DaiLi.Control
             };
             RightLayout.Children.Add(spaceLab1);
 
-            leftLab = new Label()
+            rightLab = new Label()
             {
-                Text = leftTitle,
+                Text = rightTitle,
                 HeightRequest = BWidth,
                 FontSize = 14,
                 TextColor = Color.White,
@@ -250,10 +250,10 @@ namespace DaiLi.Control
                 VerticalTextAlignment = TextAlignment.Center,
                 HorizontalOptions = LayoutOptions.End,
             };
-            RightLayout.Children.Add(leftLab);
+            RightLayout.Children.Add(rightLab);
 
             TapGestureRecognizer tap = new TapGestureRecognizer();
-            leftLab.GestureRecognizers.Add(tap);
+            rightLab.GestureRecognizers.Add(tap);
             tap.Tapped += (sender, e) =>
             {
                 RightButtonClick?.Invoke(this, new EventArgs());

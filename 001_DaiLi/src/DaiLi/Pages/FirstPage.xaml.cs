@@ -30,7 +30,7 @@ namespace DaiLi.Pages
             NavigationPage.SetHasNavigationBar(this, false);
             rootGrid.HeightRequest = DefaultConfig.ScreenHeight;
             InitViews();
-            Method();
+            InitMethod();
             this.GetVerifyCodeAsync();
             Debug.WriteLine($"{DefaultConfig.ScreenWidth}   {DefaultConfig.ScreenHeight}");
             if (Device.RuntimePlatform == Device.iOS)
@@ -112,7 +112,7 @@ namespace DaiLi.Pages
         }
         #endregion
         #region 事件处理
-        void Method()
+        void InitMethod()
         {
 
 

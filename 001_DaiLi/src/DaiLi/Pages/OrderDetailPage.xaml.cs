@@ -86,8 +86,8 @@ namespace DaiLi.Pages
         private void InitViews()
         {
             
-			double lab = (C.ScreenWidth - 2) / 3;
-            complete.WidthRequest = unComplete.WidthRequest = refund.WidthRequest = lab;
+			double labWidth = (C.ScreenWidth - 2) / 3;
+            complete.WidthRequest = unComplete.WidthRequest = refund.WidthRequest = labWidth;
 
 			switch (type)
 			{

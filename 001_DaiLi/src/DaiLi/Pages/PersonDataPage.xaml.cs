@@ -98,22 +98,22 @@ namespace DaiLi.Pages
 
         private void TapHead_Tapped(object sender, EventArgs e)
         {
-            var test = DisplayActionSheet("上传头像", "取消", "相册", "相机");
+            var sheet = DisplayActionSheet("上传头像", "取消", "相册", "相机");
 
-            test.ContinueWith(obj =>
+            sheet.ContinueWith(obj =>
             {
 
-                System.Diagnostics.Debug.WriteLine(test.Result);
+                System.Diagnostics.Debug.WriteLine(sheet.Result);
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     IMediaPickerService picker = DependencyService.Get<IMediaPickerService>();
                     MediaPickerFile file = null;
-                    if (test.Result == "相册")
+                    if (sheet.Result == "相册")
 					{
 						if (picker.IsPhotosSupported)
                             file = await picker.SelectPhotoAsync(true, 50);
 					}
-					else if (test.Result == "相机")
+					else if (sheet.Result == "相机")
 					{
 						if (picker.IsCameraAvailable)
                             file = await picker.TakePhotoAsync(MediaPickerCameraOption.Front, true, 50);

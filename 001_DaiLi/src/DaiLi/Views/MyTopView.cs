@@ -92,8 +92,8 @@ namespace DaiLi.Views
 			default :
 				break;
 			}
-			double yy = margin*3+ head.WidthRequest;
-			AddStar (count, lheight, yy);
+			double startX = margin*3+ head.WidthRequest;
+			AddStar (count, lheight, startX);
 
 			Label lab = new Label () {
 				WidthRequest = 120,
@@ -105,7 +105,7 @@ namespace DaiLi.Views
 				HorizontalTextAlignment = TextAlignment.Start,
 				FontSize = 14,
 			};
-			relative.Children.Add (lab, Constraint.Constant (yy), Constraint.Constant(margin + lheight/2+lheight));
+			relative.Children.Add (lab, Constraint.Constant (startX), Constraint.Constant(margin + lheight/2+lheight));
 			Image zhuanxiang = new Image(){
 				WidthRequest = 15,
 				HeightRequest = 15,
@@ -114,7 +114,7 @@ namespace DaiLi.Views
 				Aspect =  Aspect.AspectFit,
 			};
 			relative.Children.Add (zhuanxiang, Constraint.Constant (WidthRequest - zhuanxiang.WidthRequest - margin),Constraint.Constant((HeightRequest - zhuanxiang.HeightRequest)/2));
-			double wdth = (WidthRequest - yy - lab.WidthRequest)/2;
+			double wdth = (WidthRequest - startX - lab.WidthRequest)/2;
 			authenStatus = new Image () {
 				WidthRequest = 90 / 1.1,
 				HeightRequest = 20,
@@ -128,41 +128,41 @@ namespace DaiLi.Views
 			relative.Children.Add (authenStatus, Constraint.Constant (WidthRequest - zhuanxiang.WidthRequest - margin * 1.5 - authenStatus.WidthRequest), Constraint.Constant ((HeightRequest - authenStatus .HeightRequest) / 2));
 		}
 
-		private void AddStar(int count,double lheight ,double yy)
+		private void AddStar(int count,double lheight ,double startX)
 		{
 			if (count == 1) {
 				Image st = CreateImage (lheight);
-				double xx = yy + 0 * (lheight + 5);
+				double xx = startX + 0 * (lheight + 5);
 				relative.Children.Add (st, Constraint.Constant (xx), Constraint.Constant (margin + lheight / 2));
 			} else if (count == 2) {
 				Image st1 = CreateImage (lheight);
-				double xx1 = yy + 0 * (lheight + 5);
+				double xx1 = startX + 0 * (lheight + 5);
 				relative.Children.Add (st1, Constraint.Constant (xx1), Constraint.Constant (margin + lheight / 2));
 				Image st2 = CreateImage (lheight);
-				double xx2 = yy + 1 * (lheight + 5);
+				double xx2 = startX + 1 * (lheight + 5);
 				relative.Children.Add (st2, Constraint.Constant (xx2), Constraint.Constant (margin + lheight / 2));
 			} else if (count == 3) {
 				Image st1 = CreateImage (lheight);
-				double xx1 = yy + 0 * (lheight + 5);
+				double xx1 = startX + 0 * (lheight + 5);
 				relative.Children.Add (st1, Constraint.Constant (xx1), Constraint.Constant (margin + lheight / 2));
 				Image st2 = CreateImage (lheight);
-				double xx2 = yy + 1 * (lheight + 5);
+				double xx2 = startX + 1 * (lheight + 5);
 				relative.Children.Add (st2, Constraint.Constant (xx2), Constraint.Constant (margin + lheight / 2));
 				Image st3 = CreateImage (lheight);
-				double xx3 = yy + 2 *(lheight + 5);
+				double xx3 = startX + 2 *(lheight + 5);
 				relative.Children.Add (st3, Constraint.Constant (xx3), Constraint.Constant (margin + lheight / 2));
 			} else {
 				Image st1 = CreateImage (lheight);
-				double xx1 = yy + 0 * (lheight + 5);
+				double xx1 = startX + 0 * (lheight + 5);
 				relative.Children.Add (st1, Constraint.Constant (xx1), Constraint.Constant (margin + lheight / 2));
 				Image st2 = CreateImage (lheight);
-				double xx2 = yy + 1 * (lheight + 5);
+				double xx2 = startX + 1 * (lheight + 5);
 				relative.Children.Add (st2, Constraint.Constant (xx2), Constraint.Constant (margin + lheight / 2));
 				Image st3 = CreateImage (lheight);
-				double xx3 = yy + 2 *(lheight + 5);
+				double xx3 = startX + 2 *(lheight + 5);
 				relative.Children.Add (st3, Constraint.Constant (xx3), Constraint.Constant (margin + lheight / 2));
 				Image st4 = CreateImage (lheight);
-				double xx4 = yy + 3*(lheight + 5);
+				double xx4 = startX + 3*(lheight + 5);
 				relative.Children.Add (st4, Constraint.Constant (xx4), Constraint.Constant (margin + lheight / 2));
 			}
 		}

@@ -66,14 +66,14 @@ namespace DaiLi.Views//限制输入框
             }
 
             //图片
-            var rightImage = new Image()
+            var leftImage = new Image()
             {
                 WidthRequest = this.HeightRequest,
                 HeightRequest = this.HeightRequest,
                 Scale = 0.5,
                 Source = img
             };
-            relative.Children.Add(rightImage, Constraint.Constant(0), Constraint.Constant(0));
+            relative.Children.Add(leftImage, Constraint.Constant(0), Constraint.Constant(0));
 
             switch (type)
             {

@@ -43,9 +43,9 @@ namespace DaiLi
 
         }
 
-        public void SetCurrentPage(int count) {
-            view.SetCurrentPage(count);
-            if (max == count + 1) {
+        public void SetCurrentPage(int page) {
+            view.SetCurrentPage(page);
+            if (max == page + 1) {
                 var btnW = this.WidthRequest * 0.6666666666666666;
                 var btnH = btnW * 0.17;
                 var btn = new Framework.Controls.CustomButton

@@ -20,7 +20,7 @@ namespace DaiLi.Pages
 	public partial class MainPage : ContentPage
 	{
 		bool IsMain = true;
-		bool IsOrder = false;
+		bool IsMy = false;
 		double iphoneXbottom = 0.0;
 		ContentView tmpView = null;
 		TeamView team;
@@ -64,7 +64,7 @@ namespace DaiLi.Pages
 				if (IsMain)
 				{
 				}
-				if (IsOrder)
+				if (IsMy)
 				{
 					if (my.top.head != null)
 						my.top.head.Source = DefaultConfig.UserInfo.HeadImage;
@@ -124,7 +124,7 @@ namespace DaiLi.Pages
 
 			Device.BeginInvokeOnMainThread(() =>
 			{
-				IsOrder = false;
+				IsMy = false;
 				switch (tag)
 				{
 					case 0:
@@ -164,7 +164,7 @@ namespace DaiLi.Pages
 						rootGrid.Children.Remove(tmpView);
 						rootGrid.Children.Add(my, 0, 0);
 						tmpView = my;
-						IsOrder = true;
+						IsMy = true;
 						break;
 				}
 			});

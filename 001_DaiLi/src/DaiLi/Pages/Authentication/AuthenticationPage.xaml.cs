@@ -476,13 +476,13 @@ namespace DaiLi.Pages.Authentication
             {
 
 
-                foreach (var item2 in lists)
+                foreach (var city in lists)
                 {
                     
-                    if (item.model.Id == item2.FatherId)
+                    if (item.model.Id == city.FatherId)
                     {
                         
-                        item.Citys.Add(item2.Name);
+                        item.Citys.Add(city.Name);
 
                     }
                 }
