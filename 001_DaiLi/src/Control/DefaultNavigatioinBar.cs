@@ -28,7 +28,7 @@ namespace DaiLi.Control
 
 			switch (Device.RuntimePlatform)
 			{
-				case "iOS":
+				case Device.iOS:
 					iosTop = 20;
                     if (DefaultConfig.IsIphoneXDevice)
                     {
@@ -36,7 +36,7 @@ namespace DaiLi.Control
                     }
 					break;
 
-				case "Android":
+				case Device.Android:
 					iosTop = 0;
 					break;
 			} 
@@ -54,7 +54,7 @@ namespace DaiLi.Control
         void InitViews()
         {
 
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 LeftBtn = new CustomButton()
                 {
@@ -72,7 +72,7 @@ namespace DaiLi.Control
                 };
                 relative.Children.Add(RightBtn, Constraint.Constant(this.WidthRequest - padding - BWidth), Constraint.Constant(YY + iosTop), null, null);
             }
-            else if (Device.RuntimePlatform == "Android")
+            else if (Device.RuntimePlatform == Device.Android)
             {
                 LeftImg = new Image()
                 {
@@ -112,7 +112,7 @@ namespace DaiLi.Control
 
         public void SetLeftBtn(string imgSource)
         {
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 LeftBtn.Image = imgSource;
                 LeftBtn.Command = new Command((obj) =>
@@ -120,7 +120,7 @@ namespace DaiLi.Control
                     LeftButtonClick?.Invoke(obj, new EventArgs());
                 });
             }
-            else if (Device.RuntimePlatform == "Android")
+            else if (Device.RuntimePlatform == Device.Android)
             {
                 LeftImg.Source = imgSource;
                 TapGestureRecognizer tap = new TapGestureRecognizer();
@@ -136,7 +136,7 @@ namespace DaiLi.Control
         public void SetRightBtn(string imgSource)
         {
             if (rightLab != null) return;
-            if(Device.RuntimePlatform == "iOS")
+            if(Device.RuntimePlatform == Device.iOS)
             {
                 RightBtn.Image = imgSource;
                 RightBtn.Command = new Command((obj) =>
@@ -144,7 +144,7 @@ namespace DaiLi.Control
                     RightButtonClick?.Invoke(obj, new EventArgs());
                 });
             }
-            else if(Device.RuntimePlatform == "Android")
+            else if(Device.RuntimePlatform == Device.Android)
             {
                 RightImg.Source = imgSource;
                 TapGestureRecognizer tap = new TapGestureRecognizer();
@@ -164,7 +164,7 @@ namespace DaiLi.Control
             this.rightTitle = rightTitle;
             switch (Device.RuntimePlatform)
             {
-				case "iOS":
+				case Device.iOS:
 					iosTop = 20;
                     if (DefaultConfig.IsIphoneXDevice)
                     {
@@ -172,7 +172,7 @@ namespace DaiLi.Control
                     }
 					break;
 
-				case "Android":
+				case Device.Android:
 					iosTop = 0;
 					break;
             }
@@ -190,7 +190,7 @@ namespace DaiLi.Control
         void InitViewsTwo()
         {
 
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 LeftBtn = new CustomButton()
                 {
@@ -201,7 +201,7 @@ namespace DaiLi.Control
                 relative.Children.Add(LeftBtn, Constraint.Constant(padding), Constraint.Constant(YY + iosTop), null, null);
 
             }
-            else if (Device.RuntimePlatform == "Android")
+            else if (Device.RuntimePlatform == Device.Android)
             {
                 LeftImg = new Image()
                 {

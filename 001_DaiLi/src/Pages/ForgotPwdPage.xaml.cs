@@ -50,7 +50,7 @@ namespace DaiLi.Pages
 
             var InputWidth = Config.DefaultConfig.ScreenWidth - 100;
             double height = 45;
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 height = 48;
             }

@@ -129,7 +129,7 @@ namespace DaiLi.Pages
             item.Children.Add(line);
             stack.Children.Add(item);
             var tap = new TapGestureRecognizer();
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 item.BackgroundColor = Color.Transparent;
             }

@@ -28,7 +28,7 @@ namespace DaiLi
             this.CheckIdentify();
             if (this.IsFirstOpenAPP())
             {
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                     this.MainPage = new GuideLoadingPage();
                 }
@@ -136,7 +136,7 @@ namespace DaiLi
             try
             {
                 var model = new ModelBase<object>();
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                     model.Data = new { AppType = 50 };
                 }

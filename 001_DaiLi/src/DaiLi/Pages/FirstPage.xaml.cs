@@ -84,10 +84,10 @@ namespace DaiLi.Pages
         {
             switch (Device.RuntimePlatform)
             {
-                case "Android":
+                case Device.Android:
                     tobBar.IsVisible = false;
                     break;
-                case "iOS":
+                case Device.iOS:
                     tobBar.Aspect = Aspect.AspectFill;
                     tobBar.Source = "top_main_bg";
                     break;
@@ -98,7 +98,7 @@ namespace DaiLi.Pages
 
             double width = DefaultConfig.ScreenWidth - 100;
             double height = 45;
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 height = 48;
             }

@@ -179,7 +179,7 @@ namespace DaiLi.Pages
 
 		void AdapterDevice()
         {
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 if (DefaultConfig.ScreenWidth < 375)
                 {
@@ -190,7 +190,7 @@ namespace DaiLi.Pages
                     middleStack.Spacing = 15;
                 }
             }
-            else if (Device.RuntimePlatform == "Android")
+            else if (Device.RuntimePlatform == Device.Android)
             {
                 one.HeightRequest = two.HeightRequest = three.HeightRequest = four.HeightRequest = 50;
             }

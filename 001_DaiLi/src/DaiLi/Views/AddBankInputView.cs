@@ -26,7 +26,7 @@ namespace DaiLi.Views
 
 		public AddBankInputView(string text,string placehold,BankInputType type,double height = 40)
 		{
-			if (Device.RuntimePlatform == "Android")
+			if (Device.RuntimePlatform == Device.Android)
 				height = 45;
 			relative.WidthRequest = DefaultConfig.ScreenWidth;
 			relative.HeightRequest = height;
@@ -123,7 +123,7 @@ namespace DaiLi.Views
 				WidthRequest = DefaultConfig.ScreenWidth - lab.WidthRequest-6*margin-img.WidthRequest,
 				HeightRequest = HeightRequest-margin,
 			};
-			if (Device.RuntimePlatform == "Android")
+			if (Device.RuntimePlatform == Device.Android)
 				picker.HeightRequest = HeightRequest;
 			relative.Children.Add (picker, Constraint.Constant (DefaultConfig.ScreenWidth - img.WidthRequest-margin*3-BankLab.WidthRequest), Constraint.Constant ((HeightRequest - picker.HeightRequest)/2));
 			TapGestureRecognizer tap = new TapGestureRecognizer ();
@@ -144,7 +144,7 @@ namespace DaiLi.Views
 				WidthRequest = wwh,
 				HeightRequest =HeightRequest- margin,
 			};
-			if (Device.RuntimePlatform == "Android")
+			if (Device.RuntimePlatform == Device.Android)
 				SPick.HeightRequest = HeightRequest;
 			relative.Children.Add (SPick, Constraint.Constant (lab.WidthRequest + margin * 3), Constraint.Constant ((HeightRequest - SPick.HeightRequest)/2));
 
@@ -154,7 +154,7 @@ namespace DaiLi.Views
 				WidthRequest = wwh,
 				HeightRequest = HeightRequest- margin,
 			};
-			if (Device.RuntimePlatform == "Android")
+			if (Device.RuntimePlatform == Device.Android)
 				pickTwo.HeightRequest = HeightRequest;
 			relative.Children.Add (pickTwo, Constraint.Constant (lab.WidthRequest + margin * 4+SPick.WidthRequest), Constraint.Constant ((HeightRequest - pickTwo.HeightRequest)/2));
 		}

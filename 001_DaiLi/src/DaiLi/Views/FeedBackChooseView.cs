@@ -48,7 +48,7 @@ namespace DaiLi.Views
 				Scale = 0.5,
 			};
 			relative.Children.Add (down, Constraint.Constant (WidthRequest - down.WidthRequest-10), Constraint.Constant ((HeightRequest - down.HeightRequest)/2));
-			if (Device.RuntimePlatform == "iOS") {
+			if (Device.RuntimePlatform == Device.iOS) {
 				TapGestureRecognizer tgr = new TapGestureRecognizer ();
 				relative.GestureRecognizers.Add (tgr);
 

@@ -41,7 +41,7 @@ namespace DaiLi.Pages
 			NavigationPage.SetHasNavigationBar(this, false);
 			BackgroundColor = Color.Transparent;
 			InitViews();
-			if (Device.RuntimePlatform == global::Xamarin.Forms.Device.iOS)
+			if (Device.RuntimePlatform == Device.iOS)
 			{
 				if (DefaultConfig.IsIphoneXDevice)
 				{

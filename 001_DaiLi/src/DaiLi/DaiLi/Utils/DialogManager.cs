@@ -16,7 +16,7 @@ namespace DaiLi
                 }
                 else
                 {
-                    if (Device.RuntimePlatform == "Android")
+                    if (Device.RuntimePlatform == Device.Android)
                     {
                         DependencyService.Get<IProgressHUD>().showToast(message, true);
                     }

@@ -45,7 +45,7 @@ namespace DaiLi.Views
       var retailFontSize=20.0;
       var retailPriceFontSize=12.0;
 
-      if (Device.RuntimePlatform == "Android") {
+      if (Device.RuntimePlatform == Device.Android) {
         mainFontS-=2;
         priceHeight-=2;
         retailFontSize-=2;
@@ -138,7 +138,7 @@ namespace DaiLi.Views
         Constraint.Constant(CellHeight-margin*2-operBtn.HeightRequest)
       );
 
-	  if (Device.RuntimePlatform == "iOS") {
+	  if (Device.RuntimePlatform == Device.iOS) {
 		  //底部线
 		  var bottomLine = new Label {
 			  WidthRequest = DefaultConfig.ScreenWidth-margin*2,

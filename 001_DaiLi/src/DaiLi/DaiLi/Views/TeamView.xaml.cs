@@ -72,7 +72,7 @@ namespace DaiLi.Views
                , Constraint.Constant(0), Constraint.Constant(0)
                , null, null
            );
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 listView.HeightRequest = rootGrid.HeightRequest - topBar.HeightRequest - 100.5 - 50 - 25;
                 labCount.HeightRequest = 50;
@@ -102,7 +102,7 @@ namespace DaiLi.Views
 
         private void AdapterDevice()
         {
-            if (Device.RuntimePlatform=="iOS")
+            if (Device.RuntimePlatform==Device.iOS)
             {
                 if(DefaultConfig.ScreenWidth < 375)
                 {
@@ -113,7 +113,7 @@ namespace DaiLi.Views
                     middleStack.Spacing = 15;
                 }
             }
-            else if (Device.RuntimePlatform == "Android")
+            else if (Device.RuntimePlatform == Device.Android)
             {
                 three.HeightRequest = four.HeightRequest = one.HeightRequest = two.HeightRequest = 50;
             }
@@ -199,7 +199,7 @@ namespace DaiLi.Views
         void TotalCountAndroid()
         {
             rootGrid.Children[4].WidthRequest = 5;
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 rootGrid.Children[4].WidthRequest = 50;
                 rootGrid.Children.Add(labCount, 0, 4);
@@ -536,7 +536,7 @@ namespace DaiLi.Views
                 relative.Children.Add(image, Constraint.Constant(DefaultConfig.ScreenWidth - image.WidthRequest-margin), Constraint.Constant((CellHeight - labelHeight) / 2), null, null);
             }
 
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 Label line = new Label();
                 line.BackgroundColor = Color.Silver;

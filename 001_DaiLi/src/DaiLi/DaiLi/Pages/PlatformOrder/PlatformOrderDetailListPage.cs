@@ -92,7 +92,7 @@ namespace DaiLi.Pages.PlatformOrder
                 BackgroundColor = Color.Transparent,
 
             };
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 copyLab.WidthRequest = 50;
                 copyLab.FontSize = 13;

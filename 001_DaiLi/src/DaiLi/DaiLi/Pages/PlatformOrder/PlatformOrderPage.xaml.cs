@@ -83,7 +83,7 @@ namespace DaiLi.Pages.PlatformOrder
                   Constraint.Constant(0));
 
 
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 labCount.HeightRequest = 50;
                 //修改layout值，使显示成功

@@ -77,7 +77,7 @@ namespace DaiLi.Pages.PopUpPage
             add.WidthRequest = 40;
             add.FontSize = 14;
             add.BackgroundColor = Color.Transparent;
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 add.WidthRequest = 50;
                 add.FontSize = 13;

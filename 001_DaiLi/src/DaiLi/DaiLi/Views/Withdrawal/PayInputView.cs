@@ -62,7 +62,7 @@ namespace DaiLi.Views.Withdrawal
                 
                 double cs = x + (i + 1) * margin+i * lab.WidthRequest;
                 double cy = margin ;
-                if (Device.RuntimePlatform== "iOS")
+                if (Device.RuntimePlatform== Device.iOS)
                 {
                     relative.Children.Add(lab, Constraint.Constant(cs), Constraint.Constant(cy), null, null);
 

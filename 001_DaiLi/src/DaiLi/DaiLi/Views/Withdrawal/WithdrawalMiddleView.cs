@@ -72,7 +72,7 @@ namespace DaiLi.Views.Withdrawal
                 FontAttributes=FontAttributes.Bold,
                 Keyboard=Keyboard.Numeric
             };
-            if (Device.RuntimePlatform== "Android")
+            if (Device.RuntimePlatform== Device.Android)
             {
                 relative.Children.Add(input, Constraint.Constant(lab1.WidthRequest+margin*2), Constraint.Constant(x + 5), null, null);
 
