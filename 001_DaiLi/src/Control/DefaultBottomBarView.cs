@@ -19,7 +19,7 @@ namespace DaiLi.Control
 
     public class DefaultBottomColor
     {
-        public Color SelectColor = Color.FromHex("#ad9266");
+        public Color SelectColor = DefaultConfig.DorberelColor;
         public Color UnSelectColor = Color.White;
     }
 

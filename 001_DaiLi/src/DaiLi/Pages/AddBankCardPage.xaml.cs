@@ -80,12 +80,12 @@ namespace DaiLi.Pages
                 Span span1 = new Span
                 {
                     Text = "公司真实信息",
-                    ForegroundColor = Color.FromHex("#ad9266")
+                    ForegroundColor = DefaultConfig.DorberelColor
                 };
                 Span span2 = new Span
                 {
                     Text = "(不可修改，如需修改请联系客服)",
-                    ForegroundColor = Color.FromHex("#ad9266"),
+                    ForegroundColor = DefaultConfig.DorberelColor,
                     FontSize = 13
                 };
                 FornatTitle.Spans.Add(span1);

@@ -29,7 +29,7 @@ namespace DaiLi.Pages
 		private Label labCount;
 
 		private int PageIndex = 0;
-		Color TapColor = Color.FromHex("#ad9266");
+		Color TapColor = C.DorberelColor;
 		Color UnTapColor = Color.Silver;
 
         public OrderDetailPage(OrderDetailType type)

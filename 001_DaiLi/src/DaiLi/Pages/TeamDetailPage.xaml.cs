@@ -36,7 +36,7 @@ namespace DaiLi.Pages
 		List<TapImageModel> list = new List<TapImageModel>();
 
 		CustomImage SecondTmpImg = null;
-		Color selectColor = Color.FromHex("#ad9266");
+		Color selectColor = DefaultConfig.DorberelColor;
 		Color unSelected = Color.Silver;
 
         UserLevel levelCurrent = UserLevel.All;

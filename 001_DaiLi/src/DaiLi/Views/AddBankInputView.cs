@@ -112,7 +112,7 @@ namespace DaiLi.Views
 			BankLab = new Label () {
 				WidthRequest = DefaultConfig.ScreenWidth - lab.WidthRequest-6*margin-img.WidthRequest,
 				HeightRequest = HeightRequest,
-				TextColor = Color.FromHex("#ad9266"),
+				TextColor = DefaultConfig.DorberelColor,
 				HorizontalTextAlignment =TextAlignment.End,
 				VerticalTextAlignment = TextAlignment.Center,
 				FontSize = FSize,

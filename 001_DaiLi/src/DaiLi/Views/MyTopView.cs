@@ -65,7 +65,7 @@ namespace DaiLi.Views
 		{
 			double wxn = HeightRequest - margin * 2;
 			head = new ImageCircle () {
-				BorderColor = Color.FromHex("#ad9266"),
+				BorderColor = DefaultConfig.DorberelColor,
 				HeightRequest = wxn,
 				WidthRequest = wxn,
 				Source = DefaultConfig.UserInfo.HeadImage,

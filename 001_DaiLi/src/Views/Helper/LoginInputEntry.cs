@@ -1,3 +1,4 @@
+using DaiLi.Config;
 using DaiLi.Model;
 using Framework.Controls;
 using Framework.Utils;
@@ -506,7 +507,7 @@ namespace DaiLi.Views//限制输入框
                 {
                     Text = "获取验证码",
                     BackgroundColor = Color.Transparent,
-                    TextColor = Color.FromHex("#ad9266"),
+                    TextColor = DefaultConfig.DorberelColor,
                     FontSize = SizeF,
                     VerticalTextAlignment = TextAlignment.Center,
                     HorizontalTextAlignment = TextAlignment.Center

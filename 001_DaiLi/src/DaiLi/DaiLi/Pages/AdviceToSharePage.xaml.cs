@@ -53,11 +53,11 @@ namespace DaiLi.Pages {
 		void ChangeType(Label lab) {
 			Device.BeginInvokeOnMainThread(() => {
 				if (lab.Text == "精选推荐") {
-					this.first.TextColor = Color.FromHex("#ad9266");
+					this.first.TextColor = DefaultConfig.DorberelColor;
 					this.second.TextColor = Color.Gray;
 				} else {
 					this.first.TextColor = Color.Gray;
-					this.second.TextColor = Color.FromHex("#ad9266");
+					this.second.TextColor = DefaultConfig.DorberelColor;
 				}
 			});
 		}

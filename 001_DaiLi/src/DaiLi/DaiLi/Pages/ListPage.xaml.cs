@@ -18,7 +18,7 @@ namespace DaiLi.Pages {
 		DefaultNavigatioinBar topBar = new DefaultNavigatioinBar(40);
 		List<CustomButton> listBtn = new List<CustomButton>();
 		Color defaultColor = Color.White;
-		Color selectColor = Color.FromHex("#ad9266");
+		Color selectColor = DefaultConfig.DorberelColor;
 		CustomButton tmpBtn = null;
  
 		public ListPage() {
@@ -124,7 +124,7 @@ namespace DaiLi.Pages {
 					var x = (DefaultConfig.ScreenWidth + 30) * tmpPage;
 					scro.ScrollToAsync(x, 0, true);
 					tmpBtn.BackgroundColor = Color.White;
-					listBtn[tmpPage].BackgroundColor = Color.FromHex("#ad9266");
+					listBtn[tmpPage].BackgroundColor = DefaultConfig.DorberelColor;
 					tmpBtn = listBtn[tmpPage];
 				});
 			};

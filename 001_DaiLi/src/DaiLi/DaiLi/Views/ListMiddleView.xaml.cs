@@ -16,7 +16,7 @@ namespace DaiLi.Views
 {
 	public partial class ListMiddleView : ContentView
 	{
-		Color selectColor = Color.FromHex("#ad9266");
+		Color selectColor = DefaultConfig.DorberelColor;
 		Color unSelectColor = Color.Black;
 
 		DaiLi.Enum.ChartsType type = Enum.ChartsType.Team;

@@ -349,7 +349,7 @@ namespace DaiLi.Views
             double head_size = 80;
             headImg = new ImageCircle
             {
-                BorderColor = Color.FromHex("#ad9266"),
+                BorderColor = DefaultConfig.DorberelColor,
                 HeightRequest = head_size,
                 WidthRequest = head_size,
                 Source = "default_head_img",

@@ -21,7 +21,7 @@ namespace DaiLi.Views
         ObservableCollection<UserInfoResultItem> listUsersInfo = new ObservableCollection<UserInfoResultItem>();
         DefaultNavigatioinBar topBar = new DefaultNavigatioinBar(40);
         public EventHandler SelectItem;
-        private Color selectColor = Color.FromHex("#ad9266");
+        private Color selectColor = DefaultConfig.DorberelColor;
         private Color unSelected = Color.Silver;
         private Label FirstTmpLab = null;
         private CustomImage SecondTmpImg = null;

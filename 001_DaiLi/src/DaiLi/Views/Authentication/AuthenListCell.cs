@@ -48,7 +48,7 @@ namespace DaiLi.Views.Authentication
 			relative.Children.Add(RealName, Constraint.Constant(margin * 2), Constraint.Constant(margin));
 			Label status = new Label
 			{
-				TextColor = Color.FromHex("#ad9266"),
+				TextColor = DefaultConfig.DorberelColor,
 				Text = model.Status,
 				HorizontalTextAlignment = TextAlignment.End,
 				VerticalTextAlignment = TextAlignment.Center,

@@ -58,7 +58,7 @@ namespace DaiLi.Views.OrderDetailView
 
             status = new Label
             {
-                TextColor = Color.FromHex("#ad9266"),
+                TextColor = DefaultConfig.DorberelColor,
                 HeightRequest = 30,
                 WidthRequest = 100,
                 BackgroundColor = Color.Transparent,
@@ -81,7 +81,7 @@ namespace DaiLi.Views.OrderDetailView
 
             reward = new Label
             {
-                TextColor = Color.FromHex("#ad9266"),
+                TextColor = DefaultConfig.DorberelColor,
                 FontSize = 14,
                 HeightRequest = 25,
                 WidthRequest = 150,

@@ -85,7 +85,7 @@ namespace DaiLi.Pages.PlatformOrder
             CustomButton copyLab = new CustomButton
             {
                 Text = "复制",
-                TextColor = Xamarin.Forms.Color.FromHex("#ad9266"),
+                TextColor = DefaultConfig.DorberelColor,
                 HeightRequest = TopHeight,
                 WidthRequest = 40,
                 FontSize = 14,
@@ -200,7 +200,7 @@ namespace DaiLi.Pages.PlatformOrder
             PointLab.WidthRequest = name_lab.WidthRequest;
             PointLab.HeightRequest = labHeight / 2;
             PointLab.Text = "奖励: " ;
-            PointLab.TextColor = Color.FromHex("#ad9266");
+            PointLab.TextColor = DefaultConfig.DorberelColor;
             PointLab.HorizontalTextAlignment = TextAlignment.End;
             PointLab.VerticalTextAlignment = TextAlignment.Start;
             PointLab.FontSize = 15;

@@ -22,7 +22,7 @@ namespace DaiLi.Pages.PlatformOrder
         Label labCount;
         Label tmpLab = null;
 
-        Color TapColor = Color.FromHex("#ad9266");
+        Color TapColor = DefaultConfig.DorberelColor;
         Color UnTapColor = Color.Silver;
 
         DefaultNavigatioinBar topBar = new DefaultNavigatioinBar(40);

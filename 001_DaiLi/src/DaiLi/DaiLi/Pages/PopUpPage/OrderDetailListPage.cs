@@ -72,7 +72,7 @@ namespace DaiLi.Pages.PopUpPage
 
             var add = new CustomButton();
             add.Text = "复制";
-            add.TextColor = Color.FromHex("#ad9266");
+            add.TextColor = DefaultConfig.DorberelColor;
             add.HeightRequest = TopHeight;
             add.WidthRequest = 40;
             add.FontSize = 14;
@@ -176,7 +176,7 @@ namespace DaiLi.Pages.PopUpPage
                 WidthRequest = Name.WidthRequest,
                 HeightRequest = labHeight / 2,
                 Text = "奖励: ",
-                TextColor=Color.FromHex("#ad9266"),
+                TextColor=DefaultConfig.DorberelColor,
                 FontSize=15,
                 HorizontalTextAlignment=TextAlignment.End,
                 VerticalTextAlignment=TextAlignment.Start

@@ -1,3 +1,4 @@
+using DaiLi.Config;
 using DaiLi.Enum;
 using DaiLi.Model;
 using Xamarin.Forms;
@@ -29,7 +30,7 @@ namespace DaiLi.Pages.Withdrawal
             {
                 WidthRequest = 1,
                 HeightRequest = relative.HeightRequest - 2 * circleW - 30,
-                BackgroundColor = Color.FromHex("#ad9266")
+                BackgroundColor = DefaultConfig.DorberelColor
             };
             relative.Children.Add(line, Constraint.Constant(circleW / 2), Constraint.Constant(circleW));
 
@@ -54,7 +55,7 @@ namespace DaiLi.Pages.Withdrawal
             Label labTop_1 = new Label()
             {
                 Text = "余额转出",
-                TextColor = Color.FromHex("#ad9266"),
+                TextColor = DefaultConfig.DorberelColor,
                 HeightRequest = 30,
                 WidthRequest = 100,
                 HorizontalTextAlignment = TextAlignment.Start,

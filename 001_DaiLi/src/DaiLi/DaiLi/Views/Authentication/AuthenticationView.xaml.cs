@@ -51,7 +51,7 @@ namespace DaiLi.Views
             Label top1 = new Label();
             top1.WidthRequest = margin;
             top1.HeightRequest = margin;
-            top1.BackgroundColor = Color.FromHex("#ad9266");
+            top1.BackgroundColor = DefaultConfig.DorberelColor;
             relative.Children.Add(top1, Constraint.Constant(img.WidthRequest + margin), Constraint.Constant(margin / 2 + lab.HeightRequest + 2), null, null);
 
             double ch = (img.HeightRequest - margin * 2) / 2;
@@ -74,7 +74,7 @@ namespace DaiLi.Views
             Label top2 = new Label();
             top2.WidthRequest = margin;
             top2.HeightRequest = margin;
-            top2.BackgroundColor = Color.FromHex("#ad9266");
+            top2.BackgroundColor = DefaultConfig.DorberelColor;
             relative.Children.Add(top2, Constraint.Constant(img.WidthRequest + margin), Constraint.Constant(margin / 2 + lab.HeightRequest + con1.HeightRequest + 2), null, null);
 
             Label con2 = new Label()
