@@ -4,6 +4,7 @@ using Xamarin.Forms.Xaml;
 using DaiLi.Control;
 using DaiLi.Utils;
 using DaiLi.Config;
+using DaiLi.Extensions;
 using System.Net;
 using DaiLi.Views;
 using Rg.Plugins.Popup.Extensions;
@@ -135,7 +136,7 @@ namespace DaiLi.Pages
                     CountryCode = phone.quhaoLab.Text
                 }
             };
-            model.Sign = Extensions.SignHelper.MakeSign(model);
+            model.Sign = model.MakeSign();
 
             HttpRequest.AsyncPost<Model.ModelBase<Model.DirectorUpgradeNoLoginModel>, APIResult<Object>>(
                 APIPath.DirectorUpgradeNoUser, model, result =>
@@ -204,7 +205,7 @@ namespace DaiLi.Pages
                     };
                     var modelSMS = new Model.SMSCodeModel();
                     modelSMS.Data = sms;
-                    modelSMS.Sign = Extensions.SignHelper.MakeSign(modelSMS);
+                    modelSMS.Sign = modelSMS.MakeSign();
                     DialogManager.Show(null, false);
                     HttpRequest.AsyncPost<Model.SMSCodeModel, Model.APIResultModel<bool>>(
                         APIPath.SendSMSCode, modelSMS, res =>

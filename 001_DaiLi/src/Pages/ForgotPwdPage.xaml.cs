@@ -109,7 +109,7 @@ namespace DaiLi.Pages
                     var smsModel = new SMSModel { countryCode = phone.quhaoLab.Text, validateCode = obj, mobile = phone.input.Text, type = Enum.SMSType.Register };
                     var smsAPIModel = new SMSCodeModel();
                     smsAPIModel.Data = smsModel;
-                    smsAPIModel.Sign = SignHelper.MakeSign(smsAPIModel);
+                    smsAPIModel.Sign = smsAPIModel.MakeSign();
 
                     DependencyService.Get<IProgressHUD>(DependencyFetchTarget.GlobalInstance).show("", -1);
                     HttpRequest.AsyncPost<SMSCodeModel, APIResultModel<object>>
@@ -185,7 +185,7 @@ namespace DaiLi.Pages
             var regModel = new RegisterModel { password = pwd.input.Text, mobile = phone.input.Text, code = code.input.Text };
             var regAPIModel = new RegisterAPIModel();
             regAPIModel.Data = regModel;
-            regAPIModel.Sign = SignHelper.MakeSign(regAPIModel);
+            regAPIModel.Sign = regAPIModel.MakeSign();
 
             DependencyService.Get<IProgressHUD>(DependencyFetchTarget.GlobalInstance).show("", -1);
             HttpRequest.AsyncPost<RegisterAPIModel, APIResultModel<object>>
@@ -243,7 +243,7 @@ namespace DaiLi.Pages
                 newpassword = repwd.input.Text,
                 oldpassword = pwd.input.Text
             };
-            regModel.Sign = SignHelper.MakeSign(regModel);
+            regModel.Sign = regModel.MakeSign();
 
             DependencyService.Get<IProgressHUD>(DependencyFetchTarget.GlobalInstance).show("", -1);
             HttpRequest.AsyncPost<ModelBase<ChangePasswordModel>, APIResultModel<object>>

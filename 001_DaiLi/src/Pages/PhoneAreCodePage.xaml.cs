@@ -31,7 +31,7 @@ namespace DaiLi.Pages
         {
 
             ModelBase<string> data = new ModelBase<string> { Data = "GetCountry" };
-            data.Sign = SignHelper.MakeSign(data);
+            data.Sign = data.MakeSign();
             DialogManager.Show(null, false);
             HttpRequest.AsyncPost< ModelBase<string>, APIResult<List<PhoneAreModel>>>
                 (APIPath.GetCountry, data, (result) =>

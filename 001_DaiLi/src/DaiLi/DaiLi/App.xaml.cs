@@ -16,6 +16,7 @@ using DaiLi.Pages;
 using Plugin.DownloadManager.Abstractions;
 using Plugin.DownloadManager;
 using DaiLi.Extensions;
+using DaiLi.Enum;
 
 namespace DaiLi
 {
@@ -138,11 +139,11 @@ namespace DaiLi
                 var model = new ModelBase<object>();
                 if (Device.RuntimePlatform == Device.iOS)
                 {
-                    model.Data = new { AppType = 50 };
+                    model.Data = new { AppType = (int)UpdateEnum.AgentIOSApp };
                 }
                 else//安卓
                 {
-                    model.Data = new { AppType = 60 };
+                    model.Data = new { AppType = (int)UpdateEnum.AgentAndroidApp };
                 }
                 model.Sign = model.MakeSign();
                 HttpRequest.AsyncPost<ModelBase<object>, APIResultModel<SysUpdate>>(APIPath.AppInterface, model, (result) =>
@@ -236,7 +237,7 @@ namespace DaiLi
                             Debug.WriteLine("下载进度 = " + obj);
                             Device.BeginInvokeOnMainThread(() =>
                             {
-                                DependencyService.Get<IProgressHUD>().show("下载进度 " + obj + "%", (int)obj);
+                                DependencyService.Get<IProgressHUD>().show("下载进度 " + obj + "%", obj);
                             });
                         });
                         break;

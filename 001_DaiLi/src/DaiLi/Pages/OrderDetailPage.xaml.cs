@@ -198,7 +198,7 @@ namespace DaiLi.Pages
 			if (Status != OrderStatusSearch.All)
 				model.Data.OrderStatus = Status;
             
-			model.Sign = SignHelper.MakeSign(model);
+			model.Sign = model.MakeSign();
 
             DependencyService.Get<IProgressHUD>().show("", -1);
             HttpRequest.AsyncPost<ModelBase<OrderModel>, APIResultModel<OrderResultModel>>(APIPath.Order, model,
@@ -290,7 +290,7 @@ namespace DaiLi.Pages
 
 			ModelBase<string> oMod = new ModelBase<string>();
 			oMod.Data = model.OrderId;
-			oMod.Sign = SignHelper.MakeSign(oMod);
+			oMod.Sign = oMod.MakeSign();
 
                 DependencyService.Get<IProgressHUD>().show("", -1);
 
@@ -303,8 +303,7 @@ namespace DaiLi.Pages
                       DependencyService.Get<IProgressHUD>().dismiss();
 						Device.BeginInvokeOnMainThread(() => {
 							
-							OrderDetailListPage orderDetailListPage = new OrderDetailListPage(result.Data);
-							Navigation.PushPopupAsync(orderDetailListPage);
+							Navigation.PushPopupAsync(new OrderDetailListPage(result.Data));
 							
 						});
 					}

@@ -90,8 +90,7 @@ namespace DaiLi.Pages
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    CheckPhoneNoPage checkPhoneNum = new CheckPhoneNoPage();
-                    Navigation.PushAsync(checkPhoneNum);
+                    Navigation.PushAsync(new CheckPhoneNoPage());
                 });
             };
         }
@@ -139,11 +138,9 @@ namespace DaiLi.Pages
             try
 			{
 				UpLoadImageResultModel result = null;
-				var task = Task.Run(() => {
+				await Task.Run(() => {
 				    result = new HttpRequest().Post<object, UpLoadImageResultModel>(APIPath.Root + "UploadImage/Index.aspx", entity);
 				});
-
-                await task;
 
                 if (result.IsSuccess)
                 {

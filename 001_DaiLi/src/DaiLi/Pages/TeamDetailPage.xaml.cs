@@ -240,7 +240,7 @@ namespace DaiLi.Pages
 					data.UserLevel = level;
 				
 				baseModel.Data = data;
-				baseModel.Sign = SignHelper.MakeSign(baseModel);
+				baseModel.Sign = baseModel.MakeSign();
 
                 DependencyService.Get<Framework.Services.IProgressHUD>().show("", -1);
                 HttpRequest.AsyncPost<ModelBase<SearchUserInfoModel>, APIResultModel<UserInfoResultModel>>(APIPath.UserInfo, baseModel, (result) =>

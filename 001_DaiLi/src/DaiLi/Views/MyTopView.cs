@@ -169,7 +169,7 @@ namespace DaiLi.Views
 
 		private Image CreateImage(double lheight)
 		{
-			Image img = new Image () {
+			return new Image () {
 				 WidthRequest = lheight,
 				 HeightRequest = lheight,
 				 Source = "logo_fly1_glod",
@@ -177,7 +177,6 @@ namespace DaiLi.Views
 				BackgroundColor = Color.Transparent,
 				Scale = 0.7
 			};
-			return img;
 		}
 	}
 

@@ -88,7 +88,7 @@ namespace DaiLi.Pages.Withdrawal
                         validateCode = obj,
                         identify = DefaultConfig.Identify
                     };
-                    m.Sign = SignHelper.MakeSign(m);
+                    m.Sign = m.MakeSign();
                     HttpRequest.AsyncPost<ModelBase<UserMobileSMSModel>, APIResultModel<object>>(APIPathTwo.UserMobileSMSSend, m, 
                     delegate (APIResultModel<object> res)
                     {
@@ -142,7 +142,7 @@ namespace DaiLi.Pages.Withdrawal
                 {
                     Data = code.input.Text
                 };
-                model.Sign = SignHelper.MakeSign(model);
+                model.Sign = model.MakeSign();
                 HttpRequest.AsyncPost<ModelBase<string>, APIResult<bool>>(APIPathTwo.ValidateSmsCode, model, delegate (APIResult<bool> result)
                  {
                      Device.BeginInvokeOnMainThread(delegate

@@ -210,7 +210,7 @@ namespace DaiLi.Pages.Withdrawal
                 {
                     Data = new PayPasswordModel { Password = passWordTwo, Code = TmpCode }
                 };
-                model.Sign = SignHelper.MakeSign(model);
+                model.Sign = model.MakeSign();
                 HttpRequest.AsyncPost<ModelBase<PayPasswordModel>, APIResult<bool>>(APIPathTwo.PayPasswordSave, model, delegate (APIResult<bool> result)
                 {
                     if (result.Code==0)

@@ -537,16 +537,16 @@ namespace DaiLi.Views//限制输入框
                 time = null;
                 count = 60;
             }
-            time = new Timer(TimeSpan.FromSeconds(1), new Action(() =>
+            time = new Timer(TimeSpan.FromSeconds(1), () =>
             {
                 count--;
                 codeLab.Text = count + "秒";
                 if (count < 0)
                 {
                     time.Stop();
-                    Device.BeginInvokeOnMainThread(new Action(() => { codeLab.Text = "获取验证码"; }));
+                    Device.BeginInvokeOnMainThread(() => { codeLab.Text = "获取验证码"; });
                 }
-            }));
+            });
             time.Start();
         }
         public void EndTimer()

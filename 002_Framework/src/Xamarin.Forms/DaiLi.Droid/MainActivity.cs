@@ -47,7 +47,7 @@ namespace DaiLi.Droid
         {
             global::Android.Views.Window win = activity.Window;
             WindowManagerLayoutParams winParams = win.Attributes;
-            int bits = 67108864;
+            int bits = (int)WindowManagerFlags.TranslucentStatus;
             if (on)
             {
                 winParams.Flags |= (WindowManagerFlags)bits;

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using DaiLi.Config;
 using DaiLi.Control;
 using DaiLi.Delegate;
+using DaiLi.Extensions;
 using DaiLi.Model;
 using DaiLi.Services;
 using DaiLi.Utils;
@@ -64,7 +65,7 @@ namespace DaiLi.Pages {
 
 		void GetRecommendedData(int type, int pageIndex) {
 			var model = new ModelBase<RecommendedProductModel> { Data = new RecommendedProductModel { PageIndex = pageIndex, Type = type } };
-			model.Sign = Extensions.SignHelper.MakeSign(model);
+			model.Sign = model.MakeSign();
 			HttpRequest.AsyncPost<ModelBase<RecommendedProductModel>, APIResult<ObservableCollection<RecommendedProductResultModel>>>(
 			APIPath.RecommendedProduct, model,
 			(result) => {

@@ -184,7 +184,7 @@ namespace DaiLi.Pages
                 Reason = WebUtility.UrlEncode(this.reason.Text)
             };
             cb.Data = model;
-            cb.Sign = SignHelper.MakeSign(cb);
+            cb.Sign = cb.MakeSign();
             Xamarin.Forms.DependencyService.Get<IProgressHUD>().show("", -1);
             HttpRequest.AsyncPost<ModelBase<DirectorUpgradeModel>, APIResultModel<object>>(APIPath.DirectorUpgrade, cb, (result) =>
             {

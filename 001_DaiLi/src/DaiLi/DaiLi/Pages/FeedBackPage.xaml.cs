@@ -115,7 +115,7 @@ namespace DaiLi.Pages
 
             };
             req.Data = modl;
-            req.Sign = SignHelper.MakeSign(req);
+            req.Sign = req.MakeSign();
 
             HttpRequest.AsyncPost<ModelBase<FeedbackModel>, APIResultModel<object>>(APIPath.FeedbackType, req, (result) =>
             {

@@ -46,7 +46,7 @@ namespace DaiLi
         public void SetCurrentPage(int page) {
             view.SetCurrentPage(page);
             if (max == page + 1) {
-                var btnW = this.WidthRequest * 0.6666666666666666;
+                var btnW = this.WidthRequest * (2.0 / 3);
                 var btnH = btnW * 0.17;
                 var btn = new Framework.Controls.CustomButton
                 {

@@ -56,7 +56,7 @@ namespace DaiLi.Pages
                 {
                     Data = "logout",
                 };
-                param.Sign = SignHelper.MakeSign(param);
+                param.Sign = param.MakeSign();
                 DialogManager.Show();
                 HttpRequest.AsyncPost<ModelBase<string>, APIResult<object>>(APIPath.LoginOut, param, result =>
                  {
@@ -171,7 +171,7 @@ namespace DaiLi.Pages
             {
                 var cb = new ModelBase<string>();
                 cb.Data = "checkVersion";
-                cb.Sign = SignHelper.MakeSign(cb);
+                cb.Sign = cb.MakeSign();
                 HttpRequest.AsyncPost<ModelBase<string>, APIResultModel<SysUpdate>>(APIPath.AppInterface, cb, (result) =>
                 {
                     if (result == null)
@@ -203,8 +203,7 @@ namespace DaiLi.Pages
         /// <param name="model"></param>
         private void CheckVersion(SysUpdate model)
         {
-            var curVersion = Xamarin.Forms.DependencyService.Get<IDeviceInfoServices>().CurrentVersion().Version;
-            var currVersion = curVersion.ToVersion();
+            var currVersion = Xamarin.Forms.DependencyService.Get<IDeviceInfoServices>().CurrentVersion().Version.ToVersion();
             var getVersion = model.Version.ToVersion();
 
             Device.BeginInvokeOnMainThread(async () =>
@@ -234,8 +233,7 @@ namespace DaiLi.Pages
                     case Device.iOS:
                         {
                             //iOS 直接跳转系统浏览器下载IPA文件
-                            var ThirdServicesLibrary = Xamarin.Forms.DependencyService.Get<IDeviceInfoServices>();
-                            ThirdServicesLibrary.OpenUrl(model.IosDownUrl);
+                            Xamarin.Forms.DependencyService.Get<IDeviceInfoServices>().OpenUrl(model.IosDownUrl);
                         }
                         break;
                     case Device.Android:
@@ -249,7 +247,7 @@ namespace DaiLi.Pages
 
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
-                                    Xamarin.Forms.DependencyService.Get<IProgressHUD>().show("下载进度 " + obj + "%", (float)(int)obj);
+                                    Xamarin.Forms.DependencyService.Get<IProgressHUD>().show("下载进度 " + obj + "%", obj);
                                 });
                             });
                         }

@@ -271,7 +271,7 @@ namespace DaiLi.Views
             if (level != UserLevel.All)
                 model.UserLevel = level;
             postData.Data = model;
-            postData.Sign = SignHelper.MakeSign(postData);
+            postData.Sign = postData.MakeSign();
             DependencyService.Get<IProgressHUD>().show("", -1);
             var api = APIPath.Family;
             if (title == "我家")

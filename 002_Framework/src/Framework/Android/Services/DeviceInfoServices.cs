@@ -33,7 +33,7 @@ namespace Framework.Droid
 
         public void OpenUrl(string url)
         {
-            var intent = new Intent(Intent.ActionView, global::Android.Net.Uri.Parse(url));
+            var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(url));
             intent.AddFlags(ActivityFlags.NewTask);
             Forms.Context.StartActivity(intent);
         }

@@ -88,7 +88,7 @@ namespace DaiLi.Pages.Authentication
         {
             var uploadD = new ModelBase<int>();
             uploadD.Data = pageIndex;
-            uploadD.Sign = SignHelper.MakeSign(uploadD);
+            uploadD.Sign = uploadD.MakeSign();
             APIPathTwo.RealNameAuthList.AsyncPost<ModelBase<int>, APIResult<List<AuthenRecordModel>>>(uploadD,
                     (result) =>
                     {

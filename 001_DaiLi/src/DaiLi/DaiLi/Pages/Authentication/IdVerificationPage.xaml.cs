@@ -110,7 +110,7 @@ namespace DaiLi.Pages.Authentication
         {
             var check = new ModelBase<string>();
             check.Data = "";
-            check.Sign = SignHelper.MakeSign(check);
+            check.Sign = check.MakeSign();
             DependencyService.Get<Framework.Services.IProgressHUD>().show("", -1);
             APIPathTwo.IdentityCardImgChecked.AsyncPost<ModelBase<string>, APIResult<IDCardAuthModel>>(check,
                                                                             (result) =>
@@ -203,7 +203,7 @@ namespace DaiLi.Pages.Authentication
                 }
                 var uploadD = new ModelBase<IDCardAuthModel>();
                 uploadD.Data = IdData;
-                uploadD.Sign = SignHelper.MakeSign(uploadD);
+                uploadD.Sign = uploadD.MakeSign();
                 DependencyService.Get<Framework.Services.IProgressHUD>().show("", -1);
                 APIPathTwo.IdentityCardImgAdd.AsyncPost<ModelBase<IDCardAuthModel>, APIResult<bool>>(uploadD,
                                                                                 (result) =>

@@ -68,7 +68,7 @@ namespace DaiLi.Pages.PlatformOrder
 
         void TotalCountAndroid()
         {
-            ((Grid)rootGrid).Children[2].HeightRequest = 5;
+            rootGrid.Children[2].HeightRequest = 5;
             labCount = new Label()
             {
                 WidthRequest = DefaultConfig.ScreenWidth,
@@ -87,7 +87,7 @@ namespace DaiLi.Pages.PlatformOrder
             {
                 labCount.HeightRequest = 50;
                 //修改layout值，使显示成功
-                ((Grid)rootGrid).Children[2].HeightRequest = 50;
+                rootGrid.Children[2].HeightRequest = 50;
                 this.rootGrid.Children.Add(labCount, 0, 2);
             }
         }
@@ -142,7 +142,7 @@ namespace DaiLi.Pages.PlatformOrder
                     PageIndex = PageIndex
                 },
             };
-            model.Sign = SignHelper.MakeSign(model);
+            model.Sign = model.MakeSign();
 
             DialogManager.Show(null, false);
             HttpRequest.AsyncPost<ModelBase<PlatformOrderModel>
@@ -212,7 +212,7 @@ namespace DaiLi.Pages.PlatformOrder
                 listView.EndRefresh();
             };
             this.listView.ItemAppearing += ListView_ItemAppearing;
-            double height = DefaultConfig.ScreenHeight - 50- topBar.HeightRequest - ((Grid)rootGrid).Children[2].HeightRequest;
+            double height = DefaultConfig.ScreenHeight - 50- topBar.HeightRequest - rootGrid.Children[2].HeightRequest;
             if (Device.RuntimePlatform == Device.Android)
             {
                 height -= 20;
@@ -231,7 +231,7 @@ namespace DaiLi.Pages.PlatformOrder
             var res = e.Item as OrderResultItem;
             var dataModel = new ModelBase<string>();
             dataModel.Data = res.OrderId;
-            dataModel.Sign = SignHelper.MakeSign(dataModel);
+            dataModel.Sign = dataModel.MakeSign();
             DependencyService.Get<IProgressHUD>().show("", -1);
 
             HttpRequest.AsyncPost<ModelBase<string>, APIResultModel<PlatformOrderResultModel>>(APIPath.PlatformOrderDetail

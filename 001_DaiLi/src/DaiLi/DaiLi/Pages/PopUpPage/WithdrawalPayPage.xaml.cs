@@ -175,7 +175,7 @@ namespace DaiLi.Pages.PopUpPage
         {
             var model =new ModelBase<AgentSinglePayModel>{Data=new AgentSinglePayModel{PayPassword= passWord,Cost=price } };
 
-            model.Sign = SignHelper.MakeSign(model);
+            model.Sign = model.MakeSign();
             DialogManager.Show(null, false);
             HttpRequest.AsyncPost(APIPathTwo.AgentSinglePay, model, (APIResult<WithdrawLogModel> result) =>
             {

@@ -81,7 +81,7 @@ namespace DaiLi.Pages.Withdrawal
 			}
 			var request = new ModelBase<int>();
 			request.Data = PageIndex;
-			request.Sign = SignHelper.MakeSign(request);
+			request.Sign = request.MakeSign();
 			DialogManager.Show(null, false);
 			HttpRequest.AsyncPost<ModelBase<int>, APIResult<List<WithdrawLogModel>>>(APIPathTwo.GetWithdrawList, request,
 				                                                                         (result) =>

@@ -72,7 +72,7 @@ namespace DaiLi.Pages.Withdrawal
 			{
 				Data = "CheckedAgentPay"
 			};
-			request.Sign = SignHelper.MakeSign(request);
+			request.Sign = request.MakeSign();
 			DialogManager.Show(null, false);
 			HttpRequest.AsyncPost<ModelBase<string>, APIResult<CheckedAgentPayModel>>(APIPathTwo.CheckedAgentPay, request,
 				(result) =>
@@ -190,8 +190,7 @@ namespace DaiLi.Pages.Withdrawal
 			{
 				Device.BeginInvokeOnMainThread(() =>
 				{
-					CheckPhoneNoPage checkIDPage = new CheckPhoneNoPage();
-					Navigation.PushAsync(checkIDPage);
+					Navigation.PushAsync(new CheckPhoneNoPage());
 				});
 			};
         }
@@ -201,7 +200,7 @@ namespace DaiLi.Pages.Withdrawal
 			DialogManager.Show(null, false);
 			var request = new ModelBase<string>();
 			request.Data = "GetAgentPayData";
-			request.Sign = SignHelper.MakeSign(request);
+			request.Sign = request.MakeSign();
 			HttpRequest.AsyncPost<ModelBase<string>, APIResult<WithdrawalDataModel>>(APIPathTwo.GetAgentPayData, request,
 																   (result) =>
 																   {
