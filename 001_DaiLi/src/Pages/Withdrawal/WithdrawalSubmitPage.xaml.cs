@@ -139,7 +139,7 @@ namespace DaiLi.Pages.Withdrawal
             {
                 Data = "PayServiceCharge",
             };
-            modelBase.Sign = SignHelper.MakeSign<string>(modelBase);
+            modelBase.Sign = modelBase.MakeSign();
             HttpRequest.AsyncPost<ModelBase<string>, APIResult<PayServiceChargeModel>>
                (APIPathTwo.PayServiceCharge, modelBase, (result) =>
                 {

@@ -21,7 +21,7 @@ namespace DaiLi.Manager
         public static void DownLoadAndroidAPK(string url, string fileName, Action<int> progress)
         {
             var path = DependencyService.Get<ILocalPath>().LocalStorePath(url);
-            CrossDownloadManager.Current.PathNameForDownloadedFile = new Func<IDownloadFile, string>(file => path);
+            CrossDownloadManager.Current.PathNameForDownloadedFile = file => path;
             var downloadFile = CrossDownloadManager.Current.CreateDownloadFile(url);
             var lastPercent = -1;
             downloadFile.PropertyChanged += (sender, e) =>

@@ -66,48 +66,43 @@ namespace DaiLi.Pages {
 			};
 			temBtn0.BorderRadius = size / 2;
 			temBtn0.TagT = 1;
-			var temBtn = temBtn0;
-			temBtn.Clicked += Page_Clicked;
-			pageSatck.Children.Add(temBtn);
-			listBtn.Add(temBtn);
-			tmpBtn = temBtn;
+			temBtn0.Clicked += Page_Clicked;
+			pageSatck.Children.Add(temBtn0);
+			listBtn.Add(temBtn0);
+			tmpBtn = temBtn0;
 			var temBtn1 = new CustomButton {
 				WidthRequest = size, HeightRequest = size, BackgroundColor = Color.White
 			};
 			temBtn1.BorderRadius = size / 2;
 			temBtn1.TagT = 2;
-			var temBtn22 = temBtn1;
-			temBtn22.Clicked += Page_Clicked;
+			temBtn1.Clicked += Page_Clicked;
 			//增加事件
-			pageSatck.Children.Add(temBtn22);
-			listBtn.Add(temBtn22);
+			pageSatck.Children.Add(temBtn1);
+			listBtn.Add(temBtn1);
 			var temBtn2 = new CustomButton {
 				WidthRequest = size, HeightRequest = size, BackgroundColor = Color.White
 			};
 			temBtn2.BorderRadius = size / 2;
 			temBtn2.TagT = 3;
-			var temBtn2s = temBtn2;
-			temBtn2s.Clicked += Page_Clicked;
-			pageSatck.Children.Add(temBtn2s);
-			listBtn.Add(temBtn2s);
+			temBtn2.Clicked += Page_Clicked;
+			pageSatck.Children.Add(temBtn2);
+			listBtn.Add(temBtn2);
 			var temBtn3 = new CustomButton {
 				WidthRequest = size, HeightRequest = size, BackgroundColor = Color.White
 			};
 			temBtn3.BorderRadius = size / 2;
 			temBtn3.TagT = 4;
-			var temBtn3s = temBtn3;
-			temBtn3s.Clicked += Page_Clicked;
-			pageSatck.Children.Add(temBtn3s); 
-			listBtn.Add(temBtn3s);
+			temBtn3.Clicked += Page_Clicked;
+			pageSatck.Children.Add(temBtn3); 
+			listBtn.Add(temBtn3);
 			var temBtn4 = new CustomButton {
 				WidthRequest = size, HeightRequest = size, BackgroundColor = Color.White
 			};
 			temBtn4.BorderRadius = size / 2;
 			temBtn4.TagT = 5;
-			var temBtn4s = temBtn4;
-			temBtn4s.Clicked += Page_Clicked;
-			pageSatck.Children.Add(temBtn4s);
-			listBtn.Add(temBtn4s);
+			temBtn4.Clicked += Page_Clicked;
+			pageSatck.Children.Add(temBtn4);
+			listBtn.Add(temBtn4);
 		}
 		void Scrolled() {
 			scro.Scrolled += (sender, e) => {
@@ -123,8 +118,8 @@ namespace DaiLi.Pages {
 					var tmpPage = ToPageIndex(scro.ScrollX / DefaultConfig.ScreenWidth);
 					var x = (DefaultConfig.ScreenWidth + 30) * tmpPage;
 					scro.ScrollToAsync(x, 0, true);
-					tmpBtn.BackgroundColor = Color.White;
-					listBtn[tmpPage].BackgroundColor = DefaultConfig.DorberelColor;
+					tmpBtn.BackgroundColor = defaultColor;
+					listBtn[tmpPage].BackgroundColor = selectColor;
 					tmpBtn = listBtn[tmpPage];
 				});
 			};

@@ -41,14 +41,14 @@ namespace DaiLi.Views
       var imgHeight = CellHeight - 2 * margin;
       var mainH=25.0;
       var mainFontS=18.0;
-      var priceHeight=14.0;
-      var retailFontSize=20.0;
+      var vipPriceFontSize=14.0;
+      var vipPriceValueFontSize=20.0;
       var retailPriceFontSize=12.0;
 
       if (Device.RuntimePlatform == Device.Android) {
         mainFontS-=2;
-        priceHeight-=2;
-        retailFontSize-=2;
+        vipPriceFontSize-=2;
+        vipPriceValueFontSize-=2;
         retailPriceFontSize-=2;
       }
 
@@ -82,7 +82,7 @@ namespace DaiLi.Views
       };
       vipPrice.WidthRequest = 50;
       vipPrice.HeightRequest=mainH;
-      vipPrice.FontSize=priceHeight;
+      vipPrice.FontSize=vipPriceFontSize;
       vipPrice.BackgroundColor = Color.Transparent;
       relative.Children.Add (vipPrice,
         Constraint.Constant(img.WidthRequest+2*margin),
@@ -95,7 +95,7 @@ namespace DaiLi.Views
       vipPriceValue.WidthRequest=100;
       vipPriceValue.HeightRequest=mainH;
       vipPriceValue.BackgroundColor = Color.Transparent;
-      vipPriceValue.FontSize=retailFontSize;
+      vipPriceValue.FontSize=vipPriceValueFontSize;
       vipPriceValue.TextColor=Color.Red;
       vipPriceValue.SetBinding(Label.TextProperty,"VipPrice");
       relative.Children.Add (vipPriceValue,
@@ -152,8 +152,7 @@ namespace DaiLi.Views
 	  }
 
       operBtn.Clicked += (sender, e) => {
-        var tmp = new Delegate.AdviceListCellDelegate();
-        tmp.Recommend(this);
+        new Delegate.AdviceListCellDelegate().Recommend(this);
       };
 
     }

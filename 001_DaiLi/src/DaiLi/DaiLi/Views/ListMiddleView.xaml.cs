@@ -81,13 +81,12 @@ namespace DaiLi.Views
 		void GetData()
 		{
 			var model = new ModelBase<ChartsModel>();
-			var tmpModel = new ChartsModel () {
+			model.Data = new ChartsModel () {
 				ChartsType = type,
 				TimeSpanType = timeType,
 			};
-			model.Data = tmpModel;
 
-			model.Sign = SignHelper.MakeSign<ChartsModel>(model);
+			model.Sign = model.MakeSign();
 
 			HttpRequest.AsyncPost<ModelBase<ChartsModel>,APIResultModel<List<ChartsResultModel>>> (APIPath.UserInfoCharts, model, 
 				(result) => {

@@ -73,7 +73,7 @@ namespace DaiLi.Views
         /// <summary>
         /// 订单列表
         /// </summary>
-        ObservableCollection<WithdrawItemReponseModel> listOrder = new ObservableCollection<WithdrawItemReponseModel>();
+        ObservableCollection<WithdrawItemReponseModel> listWithdraw = new ObservableCollection<WithdrawItemReponseModel>();
 
         /// <summary>
         /// 页码
@@ -471,23 +471,23 @@ namespace DaiLi.Views
         /// </summary>
         private void InitListView()
         {
-            list_order.Refreshing += (sender, e) =>
+            list_withdraw.Refreshing += (sender, e) =>
             {
                 pageIndex = 0;
                 GetListData();
 
-                list_order.EndRefresh();
+                list_withdraw.EndRefresh();
             };
 
-            list_order.ItemAppearing += (sender, e) =>
+            list_withdraw.ItemAppearing += (sender, e) =>
             {
                 try
                 {
                     if (isRequestData)
                         return;
-                    if (e.Item == listOrder[listOrder.Count - 1])
+                    if (e.Item == listWithdraw[listWithdraw.Count - 1])
                     {
-                        if (listOrder.Count / 10 > pageIndex)
+                        if (listWithdraw.Count / 10 > pageIndex)
                         {
                             pageIndex++;
                             GetListData();
@@ -505,16 +505,16 @@ namespace DaiLi.Views
         {
             isRequestData = true;
             if (pageIndex == 0)
-                listOrder.Clear();
-            var invitePostData = new ModelBase<int>
+                listWithdraw.Clear();
+            var withdrawListPostData = new ModelBase<int>
             {
                 Data = pageIndex
             };
-            invitePostData.Sign = invitePostData.MakeSign();
-            HttpRequest.AsyncPost<ModelBase<int>, APIResultModel<ObservableCollection<WithdrawItemReponseModel>>>(APIPath.WithdrawList, invitePostData, result =>
+            withdrawListPostData.Sign = withdrawListPostData.MakeSign();
+            HttpRequest.AsyncPost<ModelBase<int>, APIResultModel<ObservableCollection<WithdrawItemReponseModel>>>(APIPath.WithdrawList, withdrawListPostData, result =>
             {
                 System.Diagnostics.Debug.WriteLine(result?.Data);
-                if (invitePostData.Data != pageIndex)//下拉刷新前请求的页
+                if (withdrawListPostData.Data != pageIndex)//下拉刷新前请求的页
                     return;
 
                 isRequestData = false;
@@ -532,21 +532,21 @@ namespace DaiLi.Views
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        list_order.IsVisible = true;
-                        listOrder = result.Data;
-                        list_order.ItemsSource = listOrder;
+                        list_withdraw.IsVisible = true;
+                        listWithdraw = result.Data;
+                        list_withdraw.ItemsSource = listWithdraw;
                     });
                 }
                 else
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        list_order.IsVisible = true;
+                        list_withdraw.IsVisible = true;
                         foreach (var item in result.Data)
                         {
-                            listOrder.Add(item);
+                            listWithdraw.Add(item);
                         }
-                        list_order.ItemsSource = listOrder;
+                        list_withdraw.ItemsSource = listWithdraw;
                     });
                 }
             }, obj =>

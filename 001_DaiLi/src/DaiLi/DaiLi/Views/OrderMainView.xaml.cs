@@ -61,7 +61,7 @@ namespace DaiLi.Views
                                 Debug.WriteLine(item.OrderInfoType + "  " + item.Count);
                                 if (item.OrderInfoType == Enum.OrderInfoType.TotalCommission)
                                 {
-                                    this.total_price.Text = item.Count.ToString();
+                                    this.total_commission.Text = item.Count.ToString();
                                 }
                                 else if (item.OrderInfoType == Enum.OrderInfoType.TotalOrderCount)
                                 {
@@ -108,7 +108,7 @@ namespace DaiLi.Views
             {
                 this.order_Count.FontSize -= 2;
                 this.order_Memony.FontSize -= 2;
-                this.total_price.FontSize -= 2;
+                this.total_commission.FontSize -= 2;
             }
         }
 

@@ -129,13 +129,13 @@ namespace DaiLi.Views
             FirstTmpLab = all_Count;
             tapGestureRecognizer.Tapped += (sender, e) =>
             {
-                Label obj = sender as Label;
-                System.Diagnostics.Debug.WriteLine("text = " + obj.Text);
-                if (FirstTmpLab != obj)
+                Label lab = sender as Label;
+                System.Diagnostics.Debug.WriteLine("text = " + lab.Text);
+                if (FirstTmpLab != lab)
                 {
-                    obj.TextColor = selectColor;
+                    lab.TextColor = selectColor;
                     FirstTmpLab.TextColor = unSelected;
-                    FirstTmpLab = obj;
+                    FirstTmpLab = lab;
                 }
                 TapChoose();
             };
@@ -171,21 +171,21 @@ namespace DaiLi.Views
             list.Add(new TapImageModel() { Id = four.Id.ToString(), TapedSource = "logo_fly4_glod", UnTapedSource = "logo_fly4" });
             tapGestureRecognizerImg.Tapped += (sender, e) =>
             {
-                var obj = sender as CustomImage;
-                System.Diagnostics.Debug.WriteLine("Tag = " + obj.Tag);
-                if (SecondTmpImg != obj || SecondTmpImg == null)
+                var img = sender as CustomImage;
+                System.Diagnostics.Debug.WriteLine("Tag = " + img.Tag);
+                if (SecondTmpImg != img || SecondTmpImg == null)
                 {
                     all.TextColor = unSelected;
-                    obj.Source = list[obj.Tag].TapedSource;
+                    img.Source = list[img.Tag].TapedSource;
                     if (SecondTmpImg != null)
                         SecondTmpImg.Source = list[SecondTmpImg.Tag].UnTapedSource;
-                    SecondTmpImg = obj;
+                    SecondTmpImg = img;
                     ///判断逻辑
-                    if (list[obj.Tag].TapedSource.Contains("1"))
+                    if (list[img.Tag].TapedSource.Contains("1"))
                         levelCurrent = UserLevel.Normal;
-                    else if (list[obj.Tag].TapedSource.Contains("2"))
+                    else if (list[img.Tag].TapedSource.Contains("2"))
                         levelCurrent = UserLevel.Vip;
-                    else if (list[obj.Tag].TapedSource.Contains("3"))
+                    else if (list[img.Tag].TapedSource.Contains("3"))
                         levelCurrent = UserLevel.Area;
                     else
                         levelCurrent = UserLevel.Director;
@@ -374,7 +374,7 @@ namespace DaiLi.Views
         double margin = 10;
         RelativeLayout relative = new RelativeLayout();
         double CellHeight = MembersListView.CellHeight;
-        bool type = MembersListView.isExtra;
+        bool isExtra = MembersListView.isExtra;
         public MembersListViewCell()
             : base()
         {
@@ -529,7 +529,7 @@ namespace DaiLi.Views
                );
 
 
-            if (type == true)
+            if (isExtra == true)
             {
                 Image image = new Image() { WidthRequest = labelHeight, HeightRequest = labelHeight,BackgroundColor=Color.Transparent,Aspect=Aspect.AspectFit };
                 image.Source = "back_light";

@@ -31,18 +31,18 @@ namespace DaiLi.Views
                 BorderColor = Color.Black,
                 BorderWidth = 1
             };
-            relative.Children.Add(bg, Xamarin.Forms.Constraint.Constant(0), Constraint.Constant(0));
+            relative.Children.Add(bg, Constraint.Constant(0), Constraint.Constant(0));
             entry = new CustomEntry { WidthRequest = this.WidthRequest, HeightRequest = this.HeightRequest, Placeholder = "请输入验证码" , HorizontalTextAlignment = TextAlignment.Center};
             //android黑线问题处理
             if (Device.RuntimePlatform == Device.Android)
             {
                 entry.FontSize -= 3;
                 entry.HeightRequest = HeightRequest * 1.5;
-                relative.Children.Add(entry, Xamarin.Forms.Constraint.Constant(0), Constraint.Constant(0 - HeightRequest * 0.5 / 2));
+                relative.Children.Add(entry, Constraint.Constant(0), Constraint.Constant(0 - HeightRequest * 0.5 / 2));
             }
             else
             {
-                relative.Children.Add(entry, Xamarin.Forms.Constraint.Constant(0), Constraint.Constant(0));
+                relative.Children.Add(entry, Constraint.Constant(0), Constraint.Constant(0));
             }
         }
     }
@@ -79,7 +79,7 @@ namespace DaiLi.Views
                 BorderRadius = 5,
                 BackgroundColor = Color.White
             };
-            relative.Children.Add(bg, Xamarin.Forms.Constraint.Constant(0), Constraint.Constant(0));
+            relative.Children.Add(bg, Constraint.Constant(0), Constraint.Constant(0));
             var exit = new Framework.Controls.CustomButton { WidthRequest = 25, HeightRequest = 25, BackgroundColor = Color.Transparent };
             exit.Image = "exit";
             exit.Command = new Command((obj) => {
@@ -88,7 +88,7 @@ namespace DaiLi.Views
                     ExitEvent(this, new EventArgs());
                 }
             });
-            relative.Children.Add(exit, Xamarin.Forms.Constraint.Constant(WidthRequest - exit.WidthRequest - margin), Constraint.Constant(margin));
+            relative.Children.Add(exit, Constraint.Constant(WidthRequest - exit.WidthRequest - margin), Constraint.Constant(margin));
             var title = new Label();
             title.Text = "请输入下面图形中的验证码";
             title.TextColor = Color.Black;
@@ -98,10 +98,10 @@ namespace DaiLi.Views
             title.VerticalTextAlignment = TextAlignment.Center;
             title.HorizontalTextAlignment = TextAlignment.Center;
             title.FontSize = 14;
-            relative.Children.Add(title, Xamarin.Forms.Constraint.Constant((this.WidthRequest - title.WidthRequest) / 2), Constraint.Constant(exit.HeightRequest + margin * 2));
+            relative.Children.Add(title, Constraint.Constant((this.WidthRequest - title.WidthRequest) / 2), Constraint.Constant(exit.HeightRequest + margin * 2));
             //图片
             img = new Image { HeightRequest = 40, WidthRequest = this.WidthRequest / 3, BackgroundColor = Color.Transparent };
-            relative.Children.Add(img, Xamarin.Forms.Constraint.Constant(this.WidthRequest / 2 - img.WidthRequest / 2), Constraint.Constant(exit.HeightRequest + margin * 3 + title.HeightRequest));
+            relative.Children.Add(img, Constraint.Constant(this.WidthRequest / 2 - img.WidthRequest / 2), Constraint.Constant(exit.HeightRequest + margin * 3 + title.HeightRequest));
             TapGestureRecognizer tap = new TapGestureRecognizer();
             tap.Tapped += (s, e) => {
                 if (ImageTapped != null)
@@ -112,14 +112,14 @@ namespace DaiLi.Views
             img.GestureRecognizers.Add(tap);
             //输入框
             inputView = new VerifyCodeInputView(this.WidthRequest / 2, hei);
-            relative.Children.Add(inputView, Xamarin.Forms.Constraint.Constant(this.WidthRequest / 2 - inputView.WidthRequest / 2), Constraint.Constant(exit.HeightRequest + margin * 4 + title.HeightRequest + img.HeightRequest));
+            relative.Children.Add(inputView, Constraint.Constant(this.WidthRequest / 2 - inputView.WidthRequest / 2), Constraint.Constant(exit.HeightRequest + margin * 4 + title.HeightRequest + img.HeightRequest));
             var submit = new Framework.Controls.CustomButton {
                 WidthRequest = 80,
                 HeightRequest = hei + 5,
                 BackgroundColor = Color.Black,
                 Text = "提交",
                 TextColor = Color.White};
-            relative.Children.Add(submit, Xamarin.Forms.Constraint.Constant(this.WidthRequest / 2 - submit.WidthRequest / 2), Constraint.Constant(exit.HeightRequest + margin * 5 + title.HeightRequest + img.HeightRequest + inputView.HeightRequest));
+            relative.Children.Add(submit, Constraint.Constant(this.WidthRequest / 2 - submit.WidthRequest / 2), Constraint.Constant(exit.HeightRequest + margin * 5 + title.HeightRequest + img.HeightRequest + inputView.HeightRequest));
             submit.Command = new Command((obj) => {
                 if (SubmitEvent != null)
                 {

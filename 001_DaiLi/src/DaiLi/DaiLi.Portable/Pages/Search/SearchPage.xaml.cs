@@ -129,7 +129,7 @@ namespace DaiLi.Pages
                 orderm.OrderStatus = Status;
             }
             model.Data = orderm;
-            model.Sign = SignHelper.MakeSign<OrderModel>(model);
+            model.Sign = model.MakeSign();
 
             DependencyService.Get<IProgressHUD>().show("", -1);
             HttpRequest.AsyncPost<ModelBase<OrderModel>, APIResultModel<OrderResultModel>>(APIPath.Order, model, result =>
@@ -235,7 +235,7 @@ namespace DaiLi.Pages
             #region 查询单个订单
             var model = new ModelBase<string>();
             model.Data = item.OrderId;
-            model.Sign = SignHelper.MakeSign<string>(model);
+            model.Sign = model.MakeSign();
 
             DependencyService.Get<IProgressHUD>().show("", -1);
             HttpRequest.AsyncPost<ModelBase<string>, APIResultModel<OrderTwoResultModel>>(APIPath.OrderDetail, model, result =>

@@ -70,21 +70,21 @@ namespace DaiLi.Pages.PopUpPage
             };
             relative.Children.Add(topView, Constraint.Constant(2 * margin), Constraint.Constant(marginTop));
 
-            var add = new CustomButton();
-            add.Text = "复制";
-            add.TextColor = DefaultConfig.DorberelColor;
-            add.HeightRequest = TopHeight;
-            add.WidthRequest = 40;
-            add.FontSize = 14;
-            add.BackgroundColor = Color.Transparent;
+            var copyBtn = new CustomButton();
+            copyBtn.Text = "复制";
+            copyBtn.TextColor = DefaultConfig.DorberelColor;
+            copyBtn.HeightRequest = TopHeight;
+            copyBtn.WidthRequest = 40;
+            copyBtn.FontSize = 14;
+            copyBtn.BackgroundColor = Color.Transparent;
             if (Device.RuntimePlatform == Device.Android)
             {
-                add.WidthRequest = 50;
-                add.FontSize = 13;
+                copyBtn.WidthRequest = 50;
+                copyBtn.FontSize = 13;
             }
 
-            relative.Children.Add(add, Constraint.Constant(DefaultConfig.ScreenWidth - 3 * margin - add.WidthRequest), Constraint.Constant(marginTop));
-            add.Clicked += CopyBtn_Clicked;
+            relative.Children.Add(copyBtn, Constraint.Constant(DefaultConfig.ScreenWidth - 3 * margin - copyBtn.WidthRequest), Constraint.Constant(marginTop));
+            copyBtn.Clicked += CopyBtn_Clicked;
             var OrderNo = new Label
             {
                 Text = "订单号:  " + model.OrderNo,

@@ -32,7 +32,7 @@ namespace DaiLi.Views.Withdrawal
         void Initviews()
         {
             //初始化密码输入框容器 
-            double y = relative.HeightRequest - 2 * 1;
+            double y = relative.HeightRequest - 2 * margin;
             double x = (DefaultConfig.ScreenWidth - 6 * y - 7 * margin) / 2;
 
             Label contain = new Label()

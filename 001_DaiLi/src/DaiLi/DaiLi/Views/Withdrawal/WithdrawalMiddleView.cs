@@ -58,8 +58,8 @@ namespace DaiLi.Views.Withdrawal
             lab1.WidthRequest = 50;
             lab1.FontSize = 40;
             lab1.FontAttributes = FontAttributes.Bold;
-            double x = (HeightRequest - lab1.HeightRequest) / 2;
-            relative.Children.Add(lab1, Constraint.Constant(margin * 2), Constraint.Constant(x), null, null);
+            double y = (HeightRequest - lab1.HeightRequest) / 2;
+            relative.Children.Add(lab1, Constraint.Constant(margin * 2), Constraint.Constant(y), null, null);
 
 
             input = new CustomEntry()
@@ -74,12 +74,12 @@ namespace DaiLi.Views.Withdrawal
             };
             if (Device.RuntimePlatform== Device.Android)
             {
-                relative.Children.Add(input, Constraint.Constant(lab1.WidthRequest+margin*2), Constraint.Constant(x + 5), null, null);
+                relative.Children.Add(input, Constraint.Constant(lab1.WidthRequest+margin*2), Constraint.Constant(y + 5), null, null);
 
             }
             else
             {
-                relative.Children.Add(input, Constraint.Constant(lab1.WidthRequest + margin * 2), Constraint.Constant(x), null, null);
+                relative.Children.Add(input, Constraint.Constant(lab1.WidthRequest + margin * 2), Constraint.Constant(y), null, null);
             }
 
 
